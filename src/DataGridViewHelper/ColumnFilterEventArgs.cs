@@ -7,6 +7,32 @@ namespace DataGridViewHelper
 	public delegate void ColumnFilterEventHandler(object sender, ColumnFilterEventArgs e);
 
 	/// <summary>
+	/// The column whose filter is being added, and that filter.
+	/// </summary>
+	public class ColumnFilterEventArgs : System.EventArgs
+	{
+		private DataGridViewColumn _column;
+		private DgvColumnFilter _columnFilter;
+
+		public ColumnFilterEventArgs(DataGridViewColumn column, DgvColumnFilter columnFilter)
+		{
+			_column = column;
+			_columnFilter = columnFilter;
+		}
+
+		public DataGridViewColumn Column
+		{
+			get { return _column; }
+		}
+
+		public DgvColumnFilter ColumnFilter
+		{
+			get { return _columnFilter; }
+			set { _columnFilter = value; }
+		}
+	}
+
+	/// <summary>
 	/// Vertical placement of a column filter control.
 	/// </summary>
 	public enum HFilterAlignment

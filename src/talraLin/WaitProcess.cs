@@ -131,6 +131,8 @@ namespace talraLin
                         if (ctrl is Form)
                         {
                             (ctrl as Form).SizeChanged += new EventHandler(WaitProcess_SizeChanged);
+                            (ctrl as Form).Activated += new EventHandler(WaitProcess_Activated);
+                            (ctrl as Form).Deactivate += new EventHandler(WaitProcess_Deactivate);
                         }
                     }
                     else
