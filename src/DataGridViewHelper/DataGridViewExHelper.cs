@@ -392,6 +392,8 @@ namespace DataGridViewHelper
                             components.Add(_tsddBar);
                             components.Add(_timeClose);
                             components.Add(_timerShow);
+                            _timerShow.Tick += new EventHandler(timerShow_Tick);
+                            _timeClose.Tick += new EventHandler(timerAutoClose_Tick);
                         }
 
 
@@ -446,6 +448,7 @@ namespace DataGridViewHelper
                         // Any pending auto-close is cancelled.
                         _tsddBar.Show(_dataGridView, p, ToolStripDropDownDirection.AboveRight);
                         _timeClose.Enabled = false;
+                        _timerShow.Enabled = true;
                     }
                     else
                     {

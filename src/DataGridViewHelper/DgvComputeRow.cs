@@ -249,7 +249,7 @@ namespace DataGridViewHelper
         [System.ComponentModel.Editor(typeof(ContactCollectionEditor), typeof(System.Drawing.Design.UITypeEditor))]
         public List<ColumnComputeModeSetting> ComputeCols
         {
-            // When this list is not null, only columns named in it are totalled. Other bound
+            // When this list is not empty, only columns named in it are totalled. Other bound
             // columns are left blank.
             get { return _listComputeCols; }
             set { _listComputeCols = value; }
@@ -370,12 +370,12 @@ namespace DataGridViewHelper
             _dataGridViewCompute.Columns.Clear();
             for (int i = 0; i < _dataGridViewDetail.Columns.Count; i++)
             {
-                // Unlike Init, this rebuild does not copy DefaultCellStyle.
                 DataGridViewTextBoxColumn temp = new DataGridViewTextBoxColumn();
                 temp.Width = _dataGridViewDetail.Columns[i].Width;
                 temp.DisplayIndex = _dataGridViewDetail.Columns[i].DisplayIndex;
                 temp.Frozen = _dataGridViewDetail.Columns[i].Frozen;
                 temp.Visible = _dataGridViewDetail.Columns[i].Visible;
+                temp.DefaultCellStyle = _dataGridViewDetail.Columns[i].DefaultCellStyle;
 
                 _dataGridViewCompute.Columns.Add(temp);
             }
@@ -501,12 +501,12 @@ namespace DataGridViewHelper
                 if (string.IsNullOrEmpty(_dataGridViewDetail.Columns[i].DataPropertyName) || !_DataSource.Columns.Contains(_dataGridViewDetail.Columns[i].DataPropertyName))
                 { continue; }//如果列的数据来源为空或不存在，则跳过
 
-                // The default mode is used only when ComputeCols is null. A non-null list decides
-                // the mode per column.
+                // The default mode is used when ComputeCols is null or empty. A non-empty list
+                // decides the mode per column.
                 ComputeMode cm = _RowComputeMode;
 
                 //-----如果此列属于特殊列
-                if (ComputeCols != null)
+                if (ComputeCols != null && ComputeCols.Count > 0)
                 {
                     bool isFind = false;
                     foreach (ColumnComputeModeSetting item in ComputeCols)
@@ -519,7 +519,7 @@ namespace DataGridViewHelper
                             break;
                         }
                     }
-                    // A column that is not in a non-null list is not totalled.
+                    // A column that is not in a non-empty list is not totalled.
                     if (!isFind)
                     {
                         continue;

@@ -573,14 +573,17 @@ namespace DataGridViewHelper
         }
         /// <summary>
         /// The sort string is built from DataPropertyName, not from the column name. For example,
-        /// {A:1, B:2} gives "A, B desc". Dictionary order decides the priority.
+        /// {A:1, B:2} gives "A, B desc". SortCols order decides the priority, as the numbers drawn
+        /// on the headers show.
         /// </summary>
         string GetSortExp()
         {
             StringBuilder exp = new StringBuilder();
 
-            foreach (KeyValuePair<string, int> item in _dicColumnSorted)
+            foreach (string col in SortCols)
             {
+                if (!_dicColumnSorted.ContainsKey(col)) continue;
+                KeyValuePair<string, int> item = new KeyValuePair<string, int>(col, _dicColumnSorted[col]);
                 // State 0 and columns with no bound property are left out of the expression.
                 if (item.Value == 0) continue;
 
@@ -731,14 +734,13 @@ namespace DataGridViewHelper
             int TopRowIndex = 10000;
             int RightDisplayIndex = -10000;
             int BottomRowIndex = -10000;
-            // The bounds use ColumnIndex while they are compared against DisplayIndex below, so
-            // they only line up when columns have not been reordered. 10000 and -10000 are
-            // sentinels for the first comparison.
+            // The bounds are display positions, as they are compared against DisplayIndex below.
+            // 10000 and -10000 are sentinels for the first comparison.
             foreach (DataGridViewCell cell in dgv.SelectedCells)
             {
-                LeftDisplayIndex = Math.Min(cell.ColumnIndex, LeftDisplayIndex);
+                LeftDisplayIndex = Math.Min(cell.OwningColumn.DisplayIndex, LeftDisplayIndex);
                 TopRowIndex = Math.Min(cell.RowIndex, TopRowIndex);
-                RightDisplayIndex = Math.Max(cell.ColumnIndex, RightDisplayIndex);
+                RightDisplayIndex = Math.Max(cell.OwningColumn.DisplayIndex, RightDisplayIndex);
                 BottomRowIndex = Math.Max(cell.RowIndex, BottomRowIndex);
             }
 
@@ -908,6 +910,7 @@ namespace DataGridViewHelper
 
             foreach (DataGridViewRow row in dgv.Rows)
             {
+                if (row.IsNewRow) continue;
                 foreach (DataGridViewColumn item in cols)
                 {
                     if (item.ValueType == typeof(string))
@@ -957,6 +960,7 @@ namespace DataGridViewHelper
 
                 foreach (DataGridViewRow row in dgv.Rows)
                 {
+                    if (row.IsNewRow) continue;
                     if (item.ValueType == typeof(string))
                     {
                         sb.Append(FormatCsvString(row.Cells[item.Index].Value));
@@ -1231,8 +1235,8 @@ namespace DataGridViewHelper
                 {
                     colNames.Add(col.DisplayIndex, col.Name);
                 }
-                // From here on colIndex holds a display index, not a column index, so the later
-                // Cells[colIndex] and the final deselect use that display position.
+                // From here on colIndex holds a display index, not a column index; cells are
+                // reached through colNames, which maps a display index to the column's name.
                 colIndex = _dataGridView.Columns[colIndex].DisplayIndex;
                 foreach (string line in lines)
                 {
@@ -1258,7 +1262,7 @@ namespace DataGridViewHelper
                         // columns in on-screen order even after the user reorders them.
                         string ColName = colNames[dispIndex];
 
-                        if (dgvRow.Cells[dispIndex].ReadOnly) { }
+                        if (dgvRow.Cells[ColName].ReadOnly) { }
                         else if (!_dataGridView.Columns[ColName].Visible)
                         {
                             i--;
@@ -1295,11 +1299,11 @@ namespace DataGridViewHelper
                             catch { }
 
                             // hasPasteError is set by the DataError handler while InPasting is
-                            // true. Returning here stops the paste at the first rejected value and
-                            // leaves InPasting set to true.
+                            // true. Returning here stops the paste at the first rejected value.
                             if (hasPasteError)
                             {
                                 hasPasteError = false;
+                                InPasting = false;
                                 return;
                             }
 
@@ -1322,7 +1326,7 @@ namespace DataGridViewHelper
                 _dataGridView.CurrentCell = cell;
                 
                 InPasting = false;
-                if (_dataGridView.NewRowIndex != -1)_dataGridView.Rows[_dataGridView.NewRowIndex].Cells[colIndex].Selected = false;
+                if (_dataGridView.NewRowIndex != -1)_dataGridView.Rows[_dataGridView.NewRowIndex].Cells[colNames[colIndex]].Selected = false;
                 foreach (DataGridViewCell SelectedCell in sel)
                 {
                     SelectedCell.Selected = true;

@@ -278,8 +278,8 @@ namespace talraLin
 			{
 				try
 				{
-					if(format != null && format.Length > 0 && value is IFormattable) 
-						return ((IFormattable)value).ToString(format, formatInfo);
+					if(_Format != null && _Format.Length > 0 && value is IFormattable) 
+						return ((IFormattable)value).ToString(_Format, formatInfo);
 					else if(typeConverter != null && typeConverter.CanConvertTo(typeof(String)))
 						return (String)typeConverter.ConvertTo(value, typeof(System.String));
 					else
@@ -304,7 +304,7 @@ namespace talraLin
 				if(NullText.Equals(value))
 				return System.Convert.DBNull;
 			
-				if((format != null && format.Length > 0) && parseMethod != null && FormatInfo != null) 
+				if((_Format != null && _Format.Length > 0) && parseMethod != null && FormatInfo != null) 
 				{
 					object[] args = new Object[] {value, FormatInfo};
 					return parseMethod.Invoke(null, args);

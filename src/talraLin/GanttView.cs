@@ -255,13 +255,9 @@ namespace talraLin
             set
             {
                 _tskrds = value;
-                // A null value keeps the previously resolved relation table, so arrows from the
-                // old source still draw.
-                if (_tskrds != null)
-                {
-                    //取得DataTable并监听数据源改变
-                    _taskRelationDataSource=GetDataTableFromDataSource(_tskrds);
-                }
+                // A null value clears the relation table, so no arrows are drawn.
+                //取得DataTable并监听数据源改变
+                _taskRelationDataSource=GetDataTableFromDataSource(_tskrds);
                 this.Invalidate();
             }
         }
@@ -310,7 +306,8 @@ namespace talraLin
                 }
                 else
                 {
-                    this.TreeGridView.FirstDisplayedScrollingRowIndex += 3;
+                    // Clamped at the last row, as the branch above clamps at the top.
+                    this.TreeGridView.FirstDisplayedScrollingRowIndex = Math.Min(this.TreeGridView.FirstDisplayedScrollingRowIndex + 3, this.TreeGridView.Rows.Count - 1);
                 }
             }
             base.OnMouseWheel(e);
@@ -386,7 +383,9 @@ namespace talraLin
                         _CurEditDataRow[_endDateFieldName]=oldDate.AddDays(ts.Days);
                         break;
                     case DrapType.Rigth:
-                        _CurEditDataRow[_endDateFieldName] = GetDatefromOffset(_CurEditBarRect.Right);
+                        // Right is one pixel past the bar, so the end is read at Right-1, as the
+                        // tooltip shows it.
+                        _CurEditDataRow[_endDateFieldName] = GetDatefromOffset(_CurEditBarRect.Right - 1);
                         break;
                 }
                 this.Invalidate();
@@ -757,12 +756,11 @@ namespace talraLin
                 {
                     if (md == 1 || x == rcClient.Left)
                     {
-                        // Quarter mode increments the year before drawing, unlike Month mode which
-                        // draws and then increments.
-                        year++;
+                        // Draws the year, then increments it, as Month mode does.
                         g.DrawLine(TlLine, x, rcClient.Top, x, rcClient.Top + 30);
                         strText = year.ToString();
                         g.DrawString(strText, this.Font, TlFont, x + 2, rcClient.Top + 3);
+                        year++;
                     }
                     if (((md - 1) % 3) == 0)
                     {

@@ -342,9 +342,21 @@ namespace talraLin
             return new Rectangle(cellBounds.X + level * INDENT + 4, cellBounds.Y + (cellBounds.Height - 9) / 2, 9, 9);
         }
 
+        /// <summary>
+        /// The first visible column in display order.
+        /// </summary>
         private DataGridViewColumn TreeColumn
         {
-            get { return Columns.GetFirstColumn(DataGridViewElementStates.Visible); }
+            get
+            {
+                DataGridViewColumn first = null;
+                foreach (DataGridViewColumn col in Columns)
+                {
+                    if (col.Visible && (first == null || col.DisplayIndex < first.DisplayIndex))
+                        first = col;
+                }
+                return first;
+            }
         }
 
         protected override void OnCellMouseDown(DataGridViewCellMouseEventArgs e)
