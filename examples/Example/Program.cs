@@ -132,6 +132,7 @@ namespace Example
             btbPrice.DataType = typeof(decimal);
             btbPrice.Format = "N2";
             btbPrice.NullText = "无";
+            btbPrice.DataBindings.Add("Text", header, "price");
             btbPrice.CmdClick += delegate(object s, EventArgs e) { lblStatus.Text = "CmdClick: " + ((Control)s).Name; };
             AddLabel("JetTextBox (数量):", x, y + 30);
             jtbQty.Name = "jtbQty";
@@ -209,7 +210,6 @@ namespace Example
             tgv.Columns["parent_id"].Visible = false;
             mdgv.DataSource = products.DefaultView;
             ribbon.DataSource = products;
-            btbPrice.DataBindings.Add("Text", header, "price");
             Dictionary<string, object> ctrls = CtrlDictionary();
             validator.SetCtrlProperty(ctrls);
         }

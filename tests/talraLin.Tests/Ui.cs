@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Windows.Forms.Design;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace talraLin.Tests
+{
+    /// <summary>
+    /// Shows controls on a real form under Xvfb, raises the input events a user would cause, and
+    /// answers the message boxes and dialogs the library opens.
+    /// </summary>
+    static class Ui
+    {
+        static Ui()
+        {
+            // An exception while a control paints or handles input fails the test.
+            Application.SetUnhandledExceptionMode(UnhandledExceptionMode.ThrowException);
+        }
+
+        public static Form Show(params Control[] controls)
+        {
+            Form form = new Form();
+            form.ClientSize = new Size(900, 600);
+            form.StartPosition = FormStartPosition.Manual;
+            form.Location = new Point(0, 0);
+            form.Controls.AddRange(controls);
+            form.Show();
+            form.Activate();
+            Pump();
+            return form;
+        }
+
+        public static void Pump()
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>
+        /// Calls a control's protected On... method, as the window system would on user input.
+        /// </summary>
+        public static object Raise(object target, string method, params object[] args)
+        {
+            MethodInfo mi = null;
+            for (Type t = target.GetType(); t != null && mi == null; t = t.BaseType)
+            {
+                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                {
+                    ParameterInfo[] ps = m.GetParameters();
+                    if (m.Name != method || ps.Length != args.Length) continue;
+                    bool fits = true;
+                    for (int i = 0; i < ps.Length; i++)
+                    {
+                        Type p = ps[i].ParameterType.IsByRef ? ps[i].ParameterType.GetElementType() : ps[i].ParameterType;
+                        fits &= p.IsInstanceOfType(args[i]);
+                    }
+                    if (fits) { mi = m; break; }
+                }
+            }
+            Assert.True(mi != null, method);
+            try
+            {
+                return mi.Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+
+        public static MouseEventArgs Mouse(MouseButtons button, int x, int y, int clicks = 1)
+        {
+            return new MouseEventArgs(button, clicks, x, y, 0);
+        }
+
+        /// <summary>
+        /// Runs the action while answering every message box it opens; returns their texts.
+        /// </summary>
+        public static List<string> AnsweringMessageBoxes(Action action)
+        {
+            List<string> texts = new List<string>();
+            Timer timer = new Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                foreach (Form f in OpenForms())
+                {
+                    if (f.GetType().Name.Contains("MessageBox"))
+                    {
+                        texts.Add(TextOf(f));
+                        f.Close();
+                    }
+                }
+            };
+            timer.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                timer.Stop();
+                timer.Dispose();
+            }
+            return texts;
+        }
+
+        public static List<Form> OpenForms()
+        {
+            List<Form> forms = new List<Form>();
+            foreach (Form f in Application.OpenForms) forms.Add(f);
+            return forms;
+        }
+
+        private static string TextOf(Control c)
+        {
+            string text = c is Form ? "" : c.Text;
+            FieldInfo msg = c.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
+            if (msg != null) text += msg.GetValue(c);
+            foreach (Control child in c.Controls) text += TextOf(child);
+            return text;
+        }
+    }
+
+    /// <summary>
+    /// The design host's services for a UITypeEditor: it shows dialogs and drop-downs, letting the
+    /// test act on them while they are open.
+    /// </summary>
+    class EditorHost : IServiceProvider, IWindowsFormsEditorService, ITypeDescriptorContext
+    {
+        private readonly Action<Control> _act;
+        private readonly object _instance;
+
+        public EditorHost(object instance, Action<Control> act)
+        {
+            _instance = instance;
+            _act = act;
+        }
+
+        public object GetService(Type serviceType)
+        {
+            return serviceType == typeof(IWindowsFormsEditorService) ? this : null;
+        }
+
+        public DialogResult ShowDialog(Form dialog)
+        {
+            dialog.Shown += delegate { _act(dialog); if (dialog.Visible) dialog.Close(); };
+            return dialog.ShowDialog();
+        }
+
+        public void DropDownControl(Control control)
+        {
+            _act(control);
+        }
+
+        public void CloseDropDown()
+        {
+        }
+
+        public IContainer Container { get { return null; } }
+        public object Instance { get { return _instance; } }
+        public PropertyDescriptor PropertyDescriptor { get { return null; } }
+        public bool OnComponentChanging() { return true; }
+        public void OnComponentChanged() { }
+    }
+}
