@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Drawing;
 using System.Reflection;
@@ -114,6 +115,80 @@ namespace talraLin.Tests
             return texts;
         }
 
+        /// <summary>
+        /// Runs the action; when a form of type T opens meanwhile (a modal dialog), acts on it once.
+        /// </summary>
+        public static void WhenOpen<T>(Action<T> act, Action run) where T : Form
+        {
+            bool done = false;
+            Timer timer = new Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                foreach (T f in OpenForms().OfType<T>())
+                {
+                    if (done || !f.Visible) continue;
+                    done = true;
+                    act(f);
+                    if (f.Visible) f.Close();
+                }
+            };
+            timer.Start();
+            try
+            {
+                run();
+            }
+            finally
+            {
+                timer.Stop();
+                timer.Dispose();
+            }
+            Assert.True(done, typeof(T).Name + " opened");
+        }
+
+        public static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true).Single();
+        }
+
+        /// <summary>
+        /// What the control paints, through its own OnPaint.
+        /// </summary>
+        public static Bitmap Paint(Control c)
+        {
+            Bitmap bmp = new Bitmap(c.Width, c.Height);
+            using (Graphics g = Graphics.FromImage(bmp))
+                Raise(c, "OnPaint", new PaintEventArgs(g, new Rectangle(0, 0, c.Width, c.Height)));
+            return bmp;
+        }
+
+        public static bool Same(Bitmap a, Bitmap b, Rectangle area)
+        {
+            for (int x = area.Left; x < area.Right; x++)
+                for (int y = area.Top; y < area.Bottom; y++)
+                    if (a.GetPixel(x, y) != b.GetPixel(x, y)) return false;
+            return true;
+        }
+
+        /// <summary>
+        /// The colour the screen shows at a point of the control.
+        /// </summary>
+        public static Color ScreenPixel(Control c, int x, int y)
+        {
+            Point p = c.PointToScreen(new Point(x, y));
+            using (Bitmap bmp = new Bitmap(1, 1))
+            {
+                using (Graphics g = Graphics.FromImage(bmp))
+                    g.CopyFromScreen(p, Point.Empty, new Size(1, 1));
+                return bmp.GetPixel(0, 0);
+            }
+        }
+
+        public static bool Near(Color expected, Color actual)
+        {
+            return Math.Abs(expected.R - actual.R) <= 8 && Math.Abs(expected.G - actual.G) <= 8 && Math.Abs(expected.B - actual.B) <= 8;
+        }
+
         public static List<Form> OpenForms()
         {
             List<Form> forms = new List<Form>();
@@ -139,11 +214,13 @@ namespace talraLin.Tests
     {
         private readonly Action<Control> _act;
         private readonly object _instance;
+        private readonly IContainer _container;
 
-        public EditorHost(object instance, Action<Control> act)
+        public EditorHost(object instance, Action<Control> act, IContainer container = null)
         {
             _instance = instance;
             _act = act;
+            _container = container;
         }
 
         public object GetService(Type serviceType)
@@ -166,7 +243,7 @@ namespace talraLin.Tests
         {
         }
 
-        public IContainer Container { get { return null; } }
+        public IContainer Container { get { return _container; } }
         public object Instance { get { return _instance; } }
         public PropertyDescriptor PropertyDescriptor { get { return null; } }
         public bool OnComponentChanging() { return true; }

@@ -1,0 +1,187 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using System.Data;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Linq;
+using System.Windows.Forms;
+using System.Windows.Forms.Design;
+using Xunit;
+
+namespace talraLin.Tests
+{
+    public class GridTests
+    {
+        internal static DataTable Products()
+        {
+            DataTable t = new DataTable("products");
+            t.Columns.Add("name", typeof(string));
+            t.Columns.Add("qty", typeof(int));
+            t.Columns.Add("price", typeof(decimal));
+            t.Rows.Add("a", 1, 2.5m);
+            t.Rows.Add("b", 2, 3m);
+            t.Rows.Add("c", 4, 1m);
+            t.AcceptChanges();
+            return t;
+        }
+
+        [Fact]
+        public void MutilColumnDGV_MakesColumnsOnFirstBind_SizesAndPaintsMergedHeaders_FromItsDesignerVerb()
+        {
+            MutilColumnDGV grid = new MutilColumnDGV { Size = new Size(400, 200) };
+            grid.RowTemplate.DefaultCellStyle.Font = grid.Font;
+            Form form = Ui.Show(grid);
+            try
+            {
+                grid.DataSource = Products();
+                Assert.Equal(new[] { "name", "qty", "price" }, grid.Columns.Cast<DataGridViewColumn>().Select(c => c.DataPropertyName).ToArray());
+
+                // the "编辑标题列" verb, from the designer the design host creates for the grid:
+                // put qty and price under a parent "组", with level heights 20,17
+                ControlDesigner designer = (ControlDesigner)Activator.CreateInstance(typeof(MutilColumnDGV).Assembly.GetType(
+                    ((DesignerAttribute)TypeDescriptor.GetAttributes(grid)[typeof(DesignerAttribute)]).DesignerTypeName.Split(',')[0]), true);
+                designer.Initialize(grid);
+                Ui.WhenOpen<MutilColumnSetForm>(f =>
+                {
+                    TreeView tree = Ui.Find<TreeView>(f, "tvColumns");
+                    Assert.Equal(new[] { "name", "qty", "price" }, tree.Nodes.Cast<TreeNode>().Select(n => n.Name).ToArray());
+                    tree.Nodes[1].Checked = true;
+                    tree.Nodes[2].Checked = true;
+                    Ui.Find<TextBox>(f, "txtCaption").Text = "组";
+                    Ui.Find<Button>(f, "btnGroup").PerformClick();
+                    Ui.Find<TextBox>(f, "txtHeights").Text = "20,17";
+                    Ui.Find<Button>(f, "btnOK").PerformClick();
+                }, () => designer.Verbs.Cast<DesignerVerb>().Single(v => v.Text == "编辑标题列").Invoke());
+                Assert.Equal(new[] { "name", "组" }, grid.ColumnTree.Cast<TreeNode>().Select(n => n.Text).ToArray());
+                Assert.Equal(new[] { "qty", "price" }, grid.ColumnTree[1].Nodes.Cast<TreeNode>().Select(n => n.Name).ToArray());
+                Assert.Equal(new[] { "name", "qty", "price" }, grid.NadirColumnList.Cast<TreeNode>().Select(n => n.Name).ToArray());
+                Assert.Equal(new List<int> { 20, 17 }, grid.EachColumnHeigt);
+
+                grid.ColumnDeep = 2;
+                Assert.Equal(37, grid.ColumnHeadersHeight);
+                grid.IsShowAggLine = true;
+                Assert.Equal(37 + 17, grid.ColumnHeadersHeight);
+                grid.IsShowLineNum = true;
+                grid.Refresh();
+                Ui.Pump();
+                // the merged "组" header spans qty and price with the Office gradient
+                Rectangle qty = grid.GetCellDisplayRectangle(1, -1, false);
+                Rectangle price = grid.GetCellDisplayRectangle(2, -1, false);
+                Assert.True(Ui.Near(new OfficeColorTable().ColumnHeaderStartColor, Ui.ScreenPixel(grid, price.Left + 3, qty.Top + 1)));
+            }
+            finally
+            {
+                form.Dispose();
+            }
+        }
+
+        [Fact]
+        public void RibbonGrid_PaintsGradientHeadersAndRows()
+        {
+            RibbonGrid grid = new RibbonGrid { Size = new Size(400, 200) };
+            Form form = Ui.Show(grid);
+            try
+            {
+                grid.DataSource = Products();
+                grid.Rows[1].ReadOnly = true;
+                grid.Refresh();
+                Ui.Pump();
+                OfficeColorTable ct = new OfficeColorTable();
+                Rectangle header = grid.GetCellDisplayRectangle(0, -1, false);
+                Assert.True(Ui.Near(ct.ColumnHeaderStartColor, Ui.ScreenPixel(grid, header.Left + 5, header.Top + 1)));
+                Assert.True(Ui.Near(ct.ColumnHeaderEndColor, Ui.ScreenPixel(grid, header.Left + 5, header.Bottom - 1)));
+            }
+            finally
+            {
+                form.Dispose();
+            }
+        }
+
+        internal static DataTable Tasks(DateTime start)
+        {
+            DataTable t = new DataTable("tasks");
+            t.Columns.Add("task_id", typeof(string));
+            t.Columns.Add("parent_id", typeof(string));
+            t.Columns.Add("code", typeof(string));
+            t.Columns.Add("Task_Name", typeof(string));
+            t.Columns.Add("StartDate", typeof(DateTime));
+            t.Columns.Add("EndDate", typeof(DateTime));
+            t.Rows.Add("1", null, "01", "项目", start, start.AddDays(10));
+            t.Rows.Add("2", "1", "0101", "设计", start.AddDays(2), start.AddDays(4));
+            t.Rows.Add("3", "1", "0102", "开发", start.AddDays(5), start.AddDays(8));
+            t.Rows.Add("4", "3", "010201", "界面", start.AddDays(5), start.AddDays(6));
+            t.Rows.Add("5", null, "02", "验收", start.AddDays(9), start.AddDays(10));
+            t.AcceptChanges();
+            return t;
+        }
+
+        private static string[] Names(TreeGridView tgv)
+        {
+            return tgv.Rows.Cast<DataGridViewRow>().Select(r => (string)tgv.GetDataRowForNode(r.Index)["Task_Name"]).ToArray();
+        }
+
+        [Fact]
+        public void TreeGridView_ShowsTheTableAsATree_GlyphCollapsesAndExpands_EditsReachTheDataRow()
+        {
+            DataTable t = Tasks(DateTime.Today);
+            t.Rows[4]["parent_id"] = "4";
+            t.Rows[3]["parent_id"] = "5";
+            t.AcceptChanges();
+            TreeGridView tgv = new TreeGridView { Size = new Size(500, 300), TreeMode = TreeMode.ParentChildKey, KeyFieldName = "task_id", ParentKeyFieldName = "parent_id" };
+            Form form = Ui.Show(tgv);
+            try
+            {
+                int sourceChanged = 0;
+                tgv.DataSourceChanged += (s, e) => sourceChanged++;
+                tgv.DataSource = new BindingSource(t, null);
+                Assert.Equal(1, sourceChanged);
+                Assert.Equal(t.Columns.Count, tgv.Columns.Count);
+                // 4 and 5 name each other as parent: the loop is broken, one of them is a root
+                Assert.Equal(new[] { "项目", "设计", "开发", "验收", "界面" }, Names(tgv));
+                Assert.Null(tgv.GetDataRowForNode(99));
+
+                t = Tasks(DateTime.Today);
+                tgv.TreeMode = TreeMode.Code;
+                tgv.CodeFieldName = "code";
+                tgv.DataSource = t;
+                Assert.Equal(new[] { "项目", "设计", "开发", "界面", "验收" }, Names(tgv));
+                TreeGridNode dev = (TreeGridNode)tgv.Rows[2];
+                Assert.Equal(1, dev.Level);
+                Assert.Equal("项目", dev.Parent.DataRow["Task_Name"]);
+
+                List<string> events = new List<string>();
+                tgv.NodeCollapsed += (s, e) => events.Add("collapsed " + e.Node.DataRow["Task_Name"]);
+                tgv.NodeExpanded += (s, e) => events.Add("expanded " + e.Node.DataRow["Task_Name"]);
+                dev.Collapse();
+                TreeGridNode root = (TreeGridNode)tgv.Rows[0];
+                Rectangle cell = tgv.GetCellDisplayRectangle(0, 0, false);
+                Ui.Raise(tgv, "OnCellMouseDown", new DataGridViewCellMouseEventArgs(0, 0, 8, cell.Height / 2, Ui.Mouse(MouseButtons.Left, 8, cell.Height / 2)));
+                Assert.Equal(new[] { "项目", "验收" }, Names(tgv));
+                Ui.Raise(tgv, "OnCellMouseDown", new DataGridViewCellMouseEventArgs(0, 0, 8, cell.Height / 2, Ui.Mouse(MouseButtons.Left, 8, cell.Height / 2)));
+                Assert.Equal(new[] { "项目", "设计", "开发", "验收" }, Names(tgv));
+                dev.Expand();
+                Assert.Equal(new[] { "项目", "设计", "开发", "界面", "验收" }, Names(tgv));
+                Assert.Equal(new[] { "collapsed 开发", "collapsed 项目", "expanded 项目", "expanded 开发" }, events.ToArray());
+                // a click on the text, not the glyph, does not toggle
+                Ui.Raise(tgv, "OnCellMouseDown", new DataGridViewCellMouseEventArgs(0, 0, cell.Width - 5, 5, Ui.Mouse(MouseButtons.Left, cell.Width - 5, 5)));
+                Assert.Equal(5, tgv.Rows.Count);
+                tgv.Refresh();
+
+                tgv.CurrentCell = tgv.Rows[1].Cells["Task_Name"];
+                tgv.BeginEdit(true);
+                tgv.EditingControl.Text = "概要设计";
+                tgv.EndEdit();
+                Assert.Equal("概要设计", t.Rows[1]["Task_Name"]);
+                Assert.Equal(DataRowState.Modified, t.Rows[1].RowState);
+                t.Rows[3]["Task_Name"] = "页面";
+                Assert.Equal("页面", tgv.Rows[3].Cells["Task_Name"].Value);
+            }
+            finally
+            {
+                form.Dispose();
+            }
+        }
+    }
+}
