@@ -446,8 +446,9 @@ namespace talraLin
                 Rectangle rcTemp = GetBarLocaltion((DateTime)dr[_startDateFieldName], (DateTime)dr[_endDateFieldName]);
 
                 // Same vertical placement as the drawing loop, minus one more pixel; keep the two
-                // formulas in step or the hit area drifts off the painted bar.
-                rcTemp.Y = hti.RowY + (_tgv.Rows[hti.RowIndex].Height - _ganttBarHeight * 2 - 2) / 2-1;
+                // formulas in step or the hit area drifts off the painted bar. The row's top is
+                // read from its display rectangle: Mono's HitTestInfo.RowY is the point's own Y.
+                rcTemp.Y = _tgv.GetRowDisplayRectangle(hti.RowIndex, false).Y + (_tgv.Rows[hti.RowIndex].Height - _ganttBarHeight * 2 - 2) / 2-1;
                 rcTemp.Height = _ganttBarHeight;
                 _CurEditDataRow = dr;
                 _CurEditBarRect = rcTemp;

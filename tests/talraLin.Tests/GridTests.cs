@@ -42,6 +42,7 @@ namespace talraLin.Tests
                 // put qty and price under a parent "组", with level heights 20,17
                 ControlDesigner designer = (ControlDesigner)Activator.CreateInstance(typeof(MutilColumnDGV).Assembly.GetType(
                     ((DesignerAttribute)TypeDescriptor.GetAttributes(grid)[typeof(DesignerAttribute)]).DesignerTypeName.Split(',')[0]), true);
+                new Container().Add(grid, "grid");
                 designer.Initialize(grid);
                 Ui.WhenOpen<MutilColumnSetForm>(f =>
                 {

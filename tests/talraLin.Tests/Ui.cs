@@ -18,10 +18,12 @@ namespace talraLin.Tests
     /// </summary>
     static class Ui
     {
+        private static Exception _thrown;
+
         static Ui()
         {
-            // An exception while a control paints or handles input fails the test.
-            Application.SetUnhandledExceptionMode(UnhandledExceptionMode.ThrowException);
+            // An exception while a control paints or handles input fails the test at the next Pump.
+            Application.ThreadException += (s, e) => { if (_thrown == null) _thrown = e.Exception; };
         }
 
         public static Form Show(params Control[] controls)
@@ -44,6 +46,9 @@ namespace talraLin.Tests
                 Application.DoEvents();
                 System.Threading.Thread.Sleep(10);
             }
+            Exception thrown = _thrown;
+            _thrown = null;
+            if (thrown != null) throw new Exception("thrown while the window system ran the controls", thrown);
         }
 
         /// <summary>
