@@ -32,10 +32,10 @@ namespace DataGridViewHelper
             set
             {
                 if (_dataGridView != null)
-                    _dataGridView.CellMouseClick -= new DataGridViewCellMouseEventHandler(_dataGridView_CellMouseClick);
+                    _dataGridView.MouseUp -= new MouseEventHandler(_dataGridView_MouseUp);
                 _dataGridView = value;
                 if (_dataGridView != null)
-                    _dataGridView.CellMouseClick += new DataGridViewCellMouseEventHandler(_dataGridView_CellMouseClick);
+                    _dataGridView.MouseUp += new MouseEventHandler(_dataGridView_MouseUp);
             }
         }
 
@@ -48,9 +48,9 @@ namespace DataGridViewHelper
             set { _canSelectColumns = value; }
         }
 
-        private void _dataGridView_CellMouseClick(object sender, DataGridViewCellMouseEventArgs e)
+        private void _dataGridView_MouseUp(object sender, MouseEventArgs e)
         {
-            if (e.Button != MouseButtons.Right || e.RowIndex != -1 || e.ColumnIndex != -1)
+            if (e.Button != MouseButtons.Right || _dataGridView.HitTest(e.X, e.Y).Type != DataGridViewHitTestType.TopLeftHeader)
                 return;
             _checkedList.Items.Clear();
             foreach (DataGridViewColumn col in _dataGridView.Columns)

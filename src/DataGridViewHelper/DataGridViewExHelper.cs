@@ -352,7 +352,10 @@ namespace DataGridViewHelper
                             _tsddBar.MouseEnter += new EventHandler(_tsddBar_MouseEnter);
                             _tsddBar.MouseLeave += new EventHandler(_tsddBar_MouseLeave);
                             _tsddBar.Opacity = 0.62;
-                            _tsddBar.LayoutStyle = ToolStripLayoutStyle.HorizontalStackWithOverflow;
+                            // One row of buttons. Mono's drop-down fails in the stack-with-overflow
+                            // layouts, so a left-to-right flow lays the row out.
+                            _tsddBar.LayoutStyle = ToolStripLayoutStyle.Flow;
+                            ((FlowLayoutSettings)_tsddBar.LayoutSettings).FlowDirection = FlowDirection.LeftToRight;
                             _tsbSort = new ToolStripButton("排序", talraLin.Properties.Resources.down, TsbClickCommand);
                             _tsbSort.ToolTipText = "排序";
                             _tsbSort.DisplayStyle = ToolStripItemDisplayStyle.Image;

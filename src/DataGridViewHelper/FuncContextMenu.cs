@@ -242,6 +242,8 @@ namespace DataGridViewHelper
             if (_dataGridView == null) return;
             _dataGridView.ContextMenuStrip = _cms;
             _cms.Opening += new CancelEventHandler(_cms_Opening);
+            // A ReturnToTab set before the grid was assigned attaches its handler now.
+            ReturnToTab = _returnToTab;
 
 
             if (_allowColumnFilter)

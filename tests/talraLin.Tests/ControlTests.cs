@@ -232,22 +232,10 @@ namespace talraLin.Tests
                 form.Dispose();
             }
 
-            // SampleChart starts the drawing program from the program's own folder, so a program
-            // beside altatecDraw.exe hosts it.
-            string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ChartHost.exe");
-            bool mono = Type.GetType("Mono.Runtime") != null;
-            ProcessStartInfo psi = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\"" : "");
-            psi.UseShellExecute = false;
-            psi.RedirectStandardOutput = true;
-            psi.RedirectStandardError = true;
-            using (Process p = Process.Start(psi))
-            {
-                string output = p.StandardOutput.ReadToEnd();
-                Assert.True(p.WaitForExit(60000));
-                Assert.True(p.ExitCode == 0, p.StandardError.ReadToEnd());
-                Assert.Contains("changed", output);
-                Assert.Contains("ended", output);
-            }
+            // SampleChart starts the drawing program from the program's own folder.
+            string output = Ui.RunAppHost("SampleChart");
+            Assert.Contains("changed", output);
+            Assert.Contains("ended", output);
         }
 
         [Fact]

@@ -79,7 +79,8 @@ namespace talraLin.Tests
             }
             catch (TargetInvocationException e)
             {
-                throw e.InnerException;
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
             }
         }
 
@@ -192,6 +193,26 @@ namespace talraLin.Tests
         public static bool Near(Color expected, Color actual)
         {
             return Math.Abs(expected.R - actual.R) <= 8 && Math.Abs(expected.G - actual.G) <= 8 && Math.Abs(expected.B - actual.B) <= 8;
+        }
+
+        /// <summary>
+        /// Runs tests/AppHost, a program beside the test assembly, and returns what it printed.
+        /// </summary>
+        public static string RunAppHost(string job)
+        {
+            string exe = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppHost.exe");
+            bool mono = Type.GetType("Mono.Runtime") != null;
+            System.Diagnostics.ProcessStartInfo psi = new System.Diagnostics.ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + job);
+            psi.UseShellExecute = false;
+            psi.RedirectStandardOutput = true;
+            psi.RedirectStandardError = true;
+            using (System.Diagnostics.Process p = System.Diagnostics.Process.Start(psi))
+            {
+                string output = p.StandardOutput.ReadToEnd();
+                Assert.True(p.WaitForExit(60000));
+                Assert.True(p.ExitCode == 0, output + p.StandardError.ReadToEnd());
+                return output;
+            }
         }
 
         public static List<Form> OpenForms()
