@@ -170,7 +170,7 @@ namespace talraLin.Tests
 
                 grid.ClearSelection();
                 var shown = Ui.AnsweringMessageBoxes(() => rig.MenuItem("删除").PerformClick());
-                Assert.Contains("请先单击行头选中行。", shown);
+                Assert.Contains(shown, s => s.Contains("请先单击行头选中行。"));
 
                 grid.CurrentCell = grid.Rows[0].Cells["colName"];
                 KeyEventArgs enter = new KeyEventArgs(Keys.Return);

@@ -1,0 +1,214 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using DataGridViewHelper;
+using Xunit;
+
+namespace talraLin.Tests
+{
+    public class GridHelperTests
+    {
+        [Fact]
+        public void DragCopy_TheFillHandleCopiesTheCurrentCellDownWithItsRelatedColumns()
+        {
+            using (Rig rig = new Rig())
+            {
+                DataGridView grid = rig.Grid;
+                ColRelation qty = rig.Helper.ColRelation.Single(r => r.ColName == "colQty");
+                qty.OtherRelationCol = new List<ColRelation> { rig.Helper.ColRelation.Single(r => r.ColName == "colPrice") };
+                grid.CurrentCell = grid.Rows[0].Cells["colQty"];
+                Ui.Pump();
+                PictureBox handle = grid.Controls.OfType<PictureBox>().Single();
+                Assert.True(handle.Visible);
+                Rectangle cell = grid.GetCellDisplayRectangle(1, 0, false);
+                Assert.Equal(new Point(cell.Right - 6, cell.Bottom - 6), handle.Location);
+
+                // drag the handle down to row 2 and let go, then the grid copies on the next move
+                Rectangle target = grid.GetCellDisplayRectangle(1, 2, false);
+                Point over = handle.PointToClient(grid.PointToScreen(new Point(target.Left + 5, target.Top + 5)));
+                Ui.Raise(handle, "OnMouseMove", Ui.Mouse(MouseButtons.Left, over.X, over.Y, 0));
+                Assert.True(grid.Rows[2].Cells["colQty"].Selected);
+                Ui.Raise(handle, "OnMouseUp", Ui.Mouse(MouseButtons.Left, over.X, over.Y));
+                Ui.Raise(grid, "OnMouseMove", Ui.Mouse(MouseButtons.None, target.Left + 5, target.Top + 5, 0));
+                Assert.Equal(new object[] { 1, 1, 1 }, rig.Table.Rows.Cast<DataRow>().Select(r => r["qty"]).ToArray());
+                Assert.Equal(new object[] { 2.5m, 2.5m, 2.5m }, rig.Table.Rows.Cast<DataRow>().Select(r => r["price"]).ToArray());
+                Assert.Equal("c", rig.Table.Rows[2]["name"]);
+            }
+        }
+
+        [Fact]
+        public void RelationColEditor_PicksTheRelatedColumnsFromTheGrid()
+        {
+            using (Rig rig = new Rig())
+            {
+                ColRelation qty = rig.Helper.ColRelation.Single(r => r.ColName == "colQty");
+                EditorHost host = new EditorHost(qty, c =>
+                {
+                    CheckedListBox list = (CheckedListBox)c;
+                    Assert.Equal(new[] { "名称(colName)", "数量(colQty)", "单价(colPrice)" }, list.Items.Cast<object>().Select(o => o.ToString()).ToArray());
+                    list.SetItemChecked(2, true);
+                });
+                List<ColRelation> picked = (List<ColRelation>)new RelationColEditor().EditValue(host, host, null);
+                Assert.Equal("colPrice", picked.Single().ColName);
+            }
+        }
+
+        [Fact]
+        public void TotalsRow_ComputesPerColumn_FollowsChanges_KeepsFormatsWidthsAndPlace()
+        {
+            using (Rig rig = new Rig())
+            {
+                DataGridView sum = rig.Sum;
+                Func<string, object> total = col => sum.Rows[0].Cells[rig.Grid.Columns[col].Index].Value;
+                // no ComputeCols set: every bound column is summed
+                Assert.Equal(7, Convert.ToInt32(total("colQty")));
+                Assert.Equal(6.5m, Convert.ToDecimal(total("colPrice")));
+                Assert.Null(total("colName"));
+                Assert.Equal("N2", sum.Columns[rig.Grid.Columns["colPrice"].Index].DefaultCellStyle.Format);
+
+                rig.Table.Rows[0]["qty"] = 10;
+                Assert.Equal(16, Convert.ToInt32(total("colQty")));
+                rig.Table.Rows[2].Delete();
+                Assert.Equal(12, Convert.ToInt32(total("colQty")));
+
+                rig.Helper.DgvComputeRow.ComputeCols = new List<DgvComputeRow.ColumnComputeModeSetting> { new DgvComputeRow.ColumnComputeModeSetting("price", DgvComputeRow.ComputeMode.MAX) };
+                rig.Grid.DataSource = new BindingSource(rig.Table.Copy(), null);
+                Assert.Equal(3m, Convert.ToDecimal(total("colPrice")));
+                Assert.Null(total("colQty"));
+
+                rig.Grid.Columns["colQty"].Width = 77;
+                Assert.Equal(77, sum.Columns[1].Width);
+                rig.Grid.Height = 150;
+                Assert.Equal(rig.Grid.Bottom - 22, sum.Top);
+                Assert.Equal(rig.Grid.Width, sum.Width);
+                sum.Refresh();
+                Ui.Pump();
+            }
+        }
+
+        [Fact]
+        public void ContactCollectionEditor_FillsComputeColsFromTheGrid()
+        {
+            using (Rig rig = new Rig())
+            {
+                DgvComputeRow row = rig.Helper.DgvComputeRow;
+                EditorHost host = new EditorHost(row, c => { });
+                object value = new ContactCollectionEditor(typeof(List<DgvComputeRow.ColumnComputeModeSetting>)).EditValue(host, host, row.ComputeCols);
+                Assert.Equal(new[] { "name:SUM", "qty:SUM", "price:SUM" }, ((IEnumerable)value).Cast<object>().Select(o => o.ToString()).ToArray());
+            }
+        }
+
+        [Fact]
+        public void UI_NumbersRowsAndMarksChangedRows_AlsoOnATreeGridView()
+        {
+            using (Rig rig = new Rig())
+            {
+                rig.Table.Rows[1]["qty"] = 9;
+                rig.Grid.Refresh();
+                Ui.Pump();
+                Rectangle header = rig.Grid.GetRowDisplayRectangle(0, false);
+                int dark = 0;
+                for (int x = header.Left; x < header.Left + rig.Grid.RowHeadersWidth; x++)
+                    for (int y = header.Top; y < header.Bottom; y++)
+                        if (Ui.ScreenPixel(rig.Grid, x, y).GetBrightness() < 0.3) dark++;
+                Assert.True(dark > 0, "a row number is drawn in the row header");
+            }
+
+            // a TreeGridView's rows have no DataBoundItem: UI finds their DataRows through the tree
+            TreeGridView tgv = new TreeGridView { Size = new Size(300, 200), KeyFieldName = "task_id", ParentKeyFieldName = "parent_id" };
+            tgv.RowTemplate.DefaultCellStyle.Font = tgv.Font;
+            UI ui = new UI();
+            ui.DataGridView = tgv;
+            Form form = Ui.Show(tgv);
+            try
+            {
+                DataTable t = GridTests.Tasks(DateTime.Today);
+                tgv.DataSource = t;
+                List<DataRow> seen = new List<DataRow>();
+                tgv.RowPostPaint += (s, e) => seen.Add(tgv.GetDataRowForNode(e.RowIndex));
+                t.Rows[1]["Task_Name"] = "改";
+                tgv.Refresh();
+                Ui.Pump();
+                Assert.Contains(t.Rows[1], seen);
+            }
+            finally
+            {
+                form.Dispose();
+            }
+        }
+
+        [Fact]
+        public void UI_SavesTheColumnLayoutOnChange_AndRestoresItWhenAGridIsBoundAgain()
+        {
+            // the layout is kept below the program's folder, so a program hosts this job
+            string[] lines = Ui.RunAppHost("Layout").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.StartsWith("name width 123,", lines[0]);
+            Assert.Contains("frozen True", lines[0]);
+            Assert.Contains("format N2", lines[1]);
+            Assert.Contains("visible False", lines[2]);
+        }
+
+        [Fact]
+        public void FormulaColumns_AreEditedInTheirDialog_AndAppliedWhenTheDataSourceChanges()
+        {
+            using (Rig rig = new Rig())
+            {
+                rig.Table.Columns.Add("amount", typeof(decimal));
+                rig.Grid.Columns.Add(new DataGridViewTextBoxColumn { Name = "colAmount", DataPropertyName = "amount" });
+                PropertyDescriptor listCsi = TypeDescriptor.GetProperties(rig.Helper)["ListCSI"];
+                System.Drawing.Design.UITypeEditor editor = (System.Drawing.Design.UITypeEditor)listCsi.GetEditor(typeof(System.Drawing.Design.UITypeEditor));
+                EditorHost host = new EditorHost(rig.Helper, f =>
+                {
+                    DataGridView set = Ui.Find<DataGridView>(f, "dgvSet");
+                    Assert.Equal(new[] { "colName", "colQty", "colPrice", "colAmount" }, set.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["GridColName"].Value).ToArray());
+                    set.Rows[3].Cells["ColExpression"].Value = "qty * price";
+                    Ui.Find<Button>(f, "btnOK").PerformClick();
+                });
+                List<ComputeSetInfo> formulas = (List<ComputeSetInfo>)editor.EditValue(host, host, rig.Helper.ListCSI);
+                Assert.Equal("amount", formulas.Single().DataColName);
+                listCsi.SetValue(rig.Helper, formulas);
+
+                rig.Grid.DataSource = new BindingSource(rig.Table, null);
+                Assert.Equal(2.5m, rig.Table.Rows[0]["amount"]);
+                Assert.Equal(4m, rig.Table.Rows[2]["amount"]);
+
+                // 取消 keeps the list it was given; with no grid the list comes back unchanged
+                host = new EditorHost(rig.Helper, f => Ui.Find<Button>(f, "btnCancel").PerformClick());
+                Assert.Same(formulas, editor.EditValue(host, host, formulas));
+                DataGridViewExHelper empty = new DataGridViewExHelper();
+                Assert.Same(formulas, editor.EditValue(new EditorHost(empty, f => { }), null, formulas));
+            }
+        }
+
+        [Fact]
+        public void RowComparer_OrdersRowsByColumnsAscendingOrDescending()
+        {
+            DataGridView grid = new DataGridView { AllowUserToAddRows = false };
+            grid.Columns.Add("a", "a");
+            grid.Columns.Add("b", "b");
+            grid.Rows.Add("x", "1");
+            grid.Rows.Add("y", "2");
+            grid.Rows.Add("x", "3");
+            Form form = Ui.Show(grid);
+            try
+            {
+                RowComparer comparer = new RowComparer();
+                comparer.DicColumnSorted = new Dictionary<string, int> { { "a", 1 }, { "b", 2 } };
+                grid.Sort(comparer);
+                Assert.Equal(new[] { "x3", "x1", "y2" }, grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value + r.Cells[1].Value).ToArray());
+                comparer.DicColumnSorted = new Dictionary<string, int> { { "a", 0 }, { "b", 1 } };
+                grid.Sort(comparer);
+                Assert.Equal(new[] { "x1", "y2", "x3" }, grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value + r.Cells[1].Value).ToArray());
+            }
+            finally
+            {
+                form.Dispose();
+            }
+        }
+    }
+}
