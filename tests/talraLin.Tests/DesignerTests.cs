@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using System.Data;
+using System.Drawing;
+using System.Drawing.Design;
+using System.Linq;
+using System.Windows.Forms;
+using DataGridViewHelper;
+using Xunit;
+
+namespace talraLin.Tests
+{
+    /// <summary>
+    /// Stands in for the host program's design surface, which ValidateSettingEditor looks for by
+    /// its type name and asks for the controls' descriptions.
+    /// </summary>
+    public class altaTecSurface : Control
+    {
+        public Dictionary<string, string> GetCtrlDescDicForVali(ComponentCollection components)
+        {
+            return new Dictionary<string, string> { { "tbName", "名称" } };
+        }
+    }
+
+    public class DesignerTests
+    {
+        [Fact]
+        public void PropertyGrid_ShowsTheHelpersPartsAsExpandablePropertiesInTheirOrder()
+        {
+            DataGridViewExHelper helper = new DataGridViewExHelper();
+            PropertyDescriptorCollection props = TypeDescriptor.GetProperties(helper);
+            var expected = new Dictionary<string, string[]>
+            {
+                { "DgvFuncContextMenu", new[] { "AllowShowPaste", "AllowShowDelete", "AllowMulColumnSort", "AllowColumnFilter", "AllowCellFormat", "ReturnToTab" } },
+                { "DgvComputeRow", new[] { "DataGridViewDetail", "DataGridViewCompute" } },
+                { "DgvUI", new[] { "DataGridView", "ShowRowNumber", "ShowRowState" } },
+            };
+            foreach (var part in expected)
+            {
+                PropertyDescriptor p = props[part.Key];
+                object value = p.GetValue(helper);
+                Assert.Equal("", p.Converter.ConvertToString(value));
+                Assert.True(p.Converter.GetPropertiesSupported());
+                string[] names = p.Converter.GetProperties(null, value, null).Cast<PropertyDescriptor>().Select(d => d.Name).ToArray();
+                Assert.Equal(part.Value, names.Take(part.Value.Length).ToArray());
+            }
+            TypeConverter dropCopy = new CellDropCopyConverter();
+            Assert.Equal("", dropCopy.ConvertToString(helper.DgvCellDropCopy));
+            string[] sorted = dropCopy.GetProperties(null, helper.DgvCellDropCopy, null).Cast<PropertyDescriptor>().Select(d => d.Name).ToArray();
+            Assert.Equal(sorted.OrderBy(n => n, StringComparer.Ordinal).ToArray(), sorted);
+        }
+
+        [Fact]
+        public void ValidateSettingEditor_EditsTheRulesOfTheFormsControlsAndColumns()
+        {
+            Container container = new Container();
+            TextBox box = new TextBox();
+            DataGridView grid = new DataGridView { Name = "grid" };
+            grid.Columns.Add(new DataGridViewTextBoxColumn { Name = "colQty", DataPropertyName = "qty", HeaderText = "数量" });
+            Validator validator = new Validator();
+            container.Add(box, "tbName");
+            container.Add(grid, "grid");
+            container.Add(new altaTecSurface(), "surface");
+            container.Add(validator, "validator");
+            List<ValidateInfo> rules = new List<ValidateInfo> { new ValidateInfo(ValidateTypes.MustRightZero, "", "") { CtrlName = "grid|colQty|qty" } };
+
+            EditorHost host = new EditorHost(validator, f =>
+            {
+                DataGridView settings = Ui.Find<DataGridView>(f, "dataGridView1");
+                DataTable table = (DataTable)settings.DataSource;
+                Assert.Equal(new[] { "grid|colQty|qty", "tbName", "grid" }, table.Rows.Cast<DataRow>().Select(r => (string)r["ctrlname"]).ToArray());
+                Assert.Equal("名称", table.Rows[1]["ctrlDesc"]);
+                Assert.Equal("大于0", table.Rows[0]["valiType"]);
+                table.Rows[1]["notEmpty"] = true;
+                table.Rows[1]["valiType"] = "正则表达式";
+                table.Rows[1]["regexText"] = "^a";
+                Ui.Find<Button>(f, "btn_ok").PerformClick();
+            }, container);
+            object result = new ValidateSettingEditor().EditValue(host, host, rules);
+            Assert.Same(rules, result);
+            ValidateInfo name = rules.Single(r => r.CtrlName == "tbName");
+            Assert.True(name.NotEmpty);
+            Assert.Equal(ValidateTypes.Regex, name.ValidateType);
+            Assert.Equal("^a", name.RegexValidateText);
+            Assert.Equal(ValidateTypes.MustRightZero, rules.Single(r => r.CtrlName == "grid|colQty|qty").ValidateType);
+        }
+
+        [Fact]
+        public void TabStripToolboxItem_DropsATabStripAndASwitcherBoundToItBelowIt()
+        {
+            DesignSurface surface = new DesignSurface();
+            surface.BeginLoad(typeof(Form));
+            IDesignerHost host = (IDesignerHost)surface.GetService(typeof(IDesignerHost));
+            ToolboxItem item = (ToolboxItem)Activator.CreateInstance(
+                ((ToolboxItemAttribute)TypeDescriptor.GetAttributes(typeof(TabStrip))[typeof(ToolboxItemAttribute)]).ToolboxItemType, typeof(TabStrip));
+            IComponent[] made = item.CreateComponents(host);
+            Assert.Equal(2, made.Length);
+            TabStrip strip = Assert.IsType<TabStrip>(made[0]);
+            TabPageSwitcher switcher = Assert.IsType<TabPageSwitcher>(made[1]);
+            Assert.Same(strip, switcher.TabStrip);
+            Assert.Equal(new Point(strip.Left, strip.Bottom + 3), switcher.Location);
+        }
+    }
+}
