@@ -79,6 +79,33 @@ namespace talraLin.Tests
         }
 
         [Fact]
+        public void MutilColumnEditor_RenamesMovesAndUngroupsHeaderNodes()
+        {
+            MutilColumnDGV grid = new MutilColumnDGV();
+            grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = "a", HeaderText = "A" });
+            grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = "b", HeaderText = "B" });
+            grid.ColumnTree.AddRange(new[] { new TreeNode("组", new[] { new TreeNode("A") { Name = "a" }, new TreeNode("B") { Name = "b" } }) });
+            PropertyDescriptor tree = TypeDescriptor.GetProperties(grid)["ColumnTree"];
+            System.Drawing.Design.UITypeEditor editor = (System.Drawing.Design.UITypeEditor)tree.GetEditor(typeof(System.Drawing.Design.UITypeEditor));
+            object result = null;
+            EditorHost context = new EditorHost(grid, c => { });
+            Ui.WhenOpen<MutilColumnSetForm>(f =>
+            {
+                TreeView view = Ui.Find<TreeView>(f, "tvColumns");
+                view.SelectedNode = view.Nodes[0];
+                Ui.Find<Button>(f, "btnUngroup").PerformClick();
+                view.SelectedNode = view.Nodes[1];
+                Ui.Find<Button>(f, "btnUp").PerformClick();
+                Ui.Find<TextBox>(f, "txtCaption").Text = "乙";
+                Ui.Find<Button>(f, "btnRename").PerformClick();
+                Ui.Find<Button>(f, "btnOK").PerformClick();
+            }, () => result = editor.EditValue(context, context, grid.ColumnTree));
+            tree.SetValue(grid, result);
+            Assert.Equal(new[] { "乙", "A" }, grid.ColumnTree.Cast<TreeNode>().Select(n => n.Text).ToArray());
+            Assert.Equal(new[] { "b", "a" }, grid.NadirColumnList.Cast<TreeNode>().Select(n => n.Name).ToArray());
+        }
+
+        [Fact]
         public void RibbonGrid_PaintsGradientHeadersAndRows()
         {
             RibbonGrid grid = new RibbonGrid { Size = new Size(400, 200) };
