@@ -59,7 +59,7 @@ namespace DataGridViewHelper
                     continue;
                 _checkedList.Items.Add(new ColumnItem(col), col.Visible);
             }
-            _checkedList.Height = Math.Min(_checkedList.Items.Count, 15) * (_checkedList.ItemHeight + 2) + 4;
+            _checkedList.Height = Math.Min(_checkedList.Items.Count, 15) * (_checkedList.ItemHeight + 6) + 4;
             _popup.Show(_dataGridView, e.Location);
         }
 

@@ -382,7 +382,7 @@ namespace talraLin
             if (e.Handled || e.RowIndex < 0 || TreeColumn == null || e.ColumnIndex != TreeColumn.Index) return;
             TreeGridNode node = Rows[e.RowIndex] as TreeGridNode;
             if (node == null) return;
-            e.PaintBackground(e.ClipBounds, (e.State & DataGridViewElementStates.Selected) != 0);
+            e.Paint(e.ClipBounds, DataGridViewPaintParts.All & ~DataGridViewPaintParts.ContentForeground);
             Rectangle glyph = GlyphRectangle(e.CellBounds, node.Level);
             if (node.Nodes.Count > 0)
             {
