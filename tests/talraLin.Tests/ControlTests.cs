@@ -164,7 +164,15 @@ namespace talraLin.Tests
             string dir = Path.Combine(Path.GetTempPath(), "expic" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             string png = Path.Combine(dir, "a.png");
-            using (Bitmap b = new Bitmap(300, 200)) b.Save(png, ImageFormat.Png);
+            using (Bitmap b = new Bitmap(300, 200))
+            {
+                using (Graphics g = Graphics.FromImage(b))
+                {
+                    g.Clear(Color.White);
+                    g.DrawLine(Pens.Red, 60, 0, 60, 199);
+                }
+                b.Save(png, ImageFormat.Png);
+            }
             ExPictureBox box = new ExPictureBox { Size = new Size(100, 80) };
             Form form = Ui.Show(box);
             try
@@ -188,10 +196,16 @@ namespace talraLin.Tests
                     Assert.Equal(ImageFormat.Bmp, bmp.RawFormat);
                 Assert.False(box.SaveAs(Path.Combine(dir, "b.txt")));
 
-                // dragging pans the large image: the view starts at the image's left edge
+                // dragging 30 pixels left pans the large image: its red line at x 60 moves to x 30
+                using (Bitmap before = Ui.Paint(box)) Assert.Equal(Color.Red.ToArgb(), before.GetPixel(60, 10).ToArgb());
                 Ui.Raise(box, "OnMouseDown", Ui.Mouse(MouseButtons.Left, 50, 40));
                 Ui.Raise(box, "OnMouseMove", Ui.Mouse(MouseButtons.Left, 20, 40));
                 Ui.Raise(box, "OnMouseUp", Ui.Mouse(MouseButtons.Left, 20, 40));
+                using (Bitmap after = Ui.Paint(box))
+                {
+                    Assert.Equal(Color.Red.ToArgb(), after.GetPixel(30, 10).ToArgb());
+                    Assert.NotEqual(Color.Red.ToArgb(), after.GetPixel(60, 10).ToArgb());
+                }
 
                 box.ReadOnly = true;
                 box.CanDownLoad = false;
