@@ -104,15 +104,6 @@ namespace talraLin
                 OnDataSourceChanged(EventArgs.Empty);
             }
         }
-
-        /// <summary>
-        /// 根节点
-        /// </summary>
-        [Browsable(false)]
-        public List<TreeGridNode> Nodes
-        {
-            get { return _roots; }
-        }
         #endregion
 
         /// <summary>

@@ -132,9 +132,9 @@ namespace Microsoft.Office.Interop.Excel
             Borders = new Borders();
         }
 
-        public int Row { get; private set; }
+        internal int Row { get; private set; }
 
-        public int Column { get; private set; }
+        internal int Column { get; private set; }
 
         /// <summary>The cell at (row, column), counted from this range's first cell.</summary>
         public object this[object RowIndex, object ColumnIndex]
