@@ -28,7 +28,6 @@ namespace DataGridViewHelper
 		public DgvColumnFilter ColumnFilter
 		{
 			get { return _columnFilter; }
-			set { _columnFilter = value; }
 		}
 	}
 

@@ -17,7 +17,6 @@ namespace DataGridViewHelper
     {
         private DataGridView _dataGridView;
         private Dictionary<DataGridViewColumn, DgvColumnFilter> _filters = new Dictionary<DataGridViewColumn, DgvColumnFilter>();
-        internal ToolStripDropDown _popup = null;
         internal CheckedListBox _checkedList = null;
         internal Button _btnOk = null;
 
@@ -59,11 +58,9 @@ namespace DataGridViewHelper
             if (filter == null)
             {
                 filter = new DgvColumnFilter(col);
-                ColumnFilterEventArgs args = new ColumnFilterEventArgs(col, filter);
+                _filters[col] = filter;
                 if (ColumnFilterAdding != null)
-                    ColumnFilterAdding(this, args);
-                _filters[col] = args.ColumnFilter;
-                filter = args.ColumnFilter;
+                    ColumnFilterAdding(this, new ColumnFilterEventArgs(col, filter));
             }
 
             // Distinct values of the whole table, so values hidden by any filter can be checked again.
@@ -105,7 +102,6 @@ namespace DataGridViewHelper
             ToolStripDropDown popup = new ToolStripDropDown();
             popup.Padding = Padding.Empty;
             popup.Items.Add(new ToolStripControlHost(panel));
-            _popup = popup;
             CheckedListBox list = _checkedList;
             _btnOk.Click += delegate
             {
