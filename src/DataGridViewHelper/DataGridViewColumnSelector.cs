@@ -11,8 +11,8 @@ namespace DataGridViewHelper
     {
         private DataGridView _dataGridView = null;
         private string[] _canSelectColumns = null;
-        internal CheckedListBox _checkedList = new CheckedListBox();
-        internal ToolStripDropDown _popup = new ToolStripDropDown();
+        private CheckedListBox _checkedList = new CheckedListBox();
+        private ToolStripDropDown _popup = new ToolStripDropDown();
 
         public DataGridViewColumnSelector()
         {

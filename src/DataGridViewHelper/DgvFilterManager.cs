@@ -17,8 +17,8 @@ namespace DataGridViewHelper
     {
         private DataGridView _dataGridView;
         private Dictionary<DataGridViewColumn, DgvColumnFilter> _filters = new Dictionary<DataGridViewColumn, DgvColumnFilter>();
-        internal CheckedListBox _checkedList = null;
-        internal Button _btnOk = null;
+        private CheckedListBox _checkedList = null;
+        private Button _btnOk = null;
 
         /// <summary>
         /// 第一次为某列创建过滤器时发生

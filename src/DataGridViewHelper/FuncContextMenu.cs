@@ -584,7 +584,6 @@ namespace DataGridViewHelper
 
             foreach (string col in SortCols)
             {
-                if (!_dicColumnSorted.ContainsKey(col)) continue;
                 KeyValuePair<string, int> item = new KeyValuePair<string, int>(col, _dicColumnSorted[col]);
                 // State 0 and columns with no bound property are left out of the expression.
                 if (item.Value == 0) continue;

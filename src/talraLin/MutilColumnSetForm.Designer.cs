@@ -34,8 +34,6 @@ namespace talraLin
             this.btnRename = new System.Windows.Forms.Button();
             this.btnGroup = new System.Windows.Forms.Button();
             this.btnUngroup = new System.Windows.Forms.Button();
-            this.btnUp = new System.Windows.Forms.Button();
-            this.btnDown = new System.Windows.Forms.Button();
             this.lblHeights = new System.Windows.Forms.Label();
             this.txtHeights = new System.Windows.Forms.TextBox();
             this.btnOK = new System.Windows.Forms.Button();
@@ -93,24 +91,6 @@ namespace talraLin
             this.btnUngroup.Text = "删除父节点";
             this.btnUngroup.Click += new System.EventHandler(this.btnUngroup_Click);
             // 
-            // btnUp
-            // 
-            this.btnUp.Location = new System.Drawing.Point(264, 161);
-            this.btnUp.Name = "btnUp";
-            this.btnUp.Size = new System.Drawing.Size(72, 25);
-            this.btnUp.TabIndex = 5;
-            this.btnUp.Text = "上移";
-            this.btnUp.Click += new System.EventHandler(this.btnUp_Click);
-            // 
-            // btnDown
-            // 
-            this.btnDown.Location = new System.Drawing.Point(342, 161);
-            this.btnDown.Name = "btnDown";
-            this.btnDown.Size = new System.Drawing.Size(72, 25);
-            this.btnDown.TabIndex = 6;
-            this.btnDown.Text = "下移";
-            this.btnDown.Click += new System.EventHandler(this.btnDown_Click);
-            // 
             // lblHeights
             // 
             this.lblHeights.AutoSize = true;
@@ -154,8 +134,6 @@ namespace talraLin
             this.Controls.Add(this.btnRename);
             this.Controls.Add(this.btnGroup);
             this.Controls.Add(this.btnUngroup);
-            this.Controls.Add(this.btnUp);
-            this.Controls.Add(this.btnDown);
             this.Controls.Add(this.lblHeights);
             this.Controls.Add(this.txtHeights);
             this.Controls.Add(this.btnOK);
@@ -179,8 +157,6 @@ namespace talraLin
         private System.Windows.Forms.Button btnRename;
         private System.Windows.Forms.Button btnGroup;
         private System.Windows.Forms.Button btnUngroup;
-        private System.Windows.Forms.Button btnUp;
-        private System.Windows.Forms.Button btnDown;
         private System.Windows.Forms.Label lblHeights;
         private System.Windows.Forms.TextBox txtHeights;
         private System.Windows.Forms.Button btnOK;

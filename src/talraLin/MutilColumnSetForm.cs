@@ -5,8 +5,9 @@ using System.Windows.Forms;
 namespace talraLin
 {
     /// <summary>
-    /// Edits a MutilColumnDGV's header tree: captions, merged parent headers, sibling order and the
-    /// per-level heights. The form keeps clones of the nodes it is given.
+    /// Edits a MutilColumnDGV's header tree: captions, merged parent headers and the per-level
+    /// heights. Leaf i of the tree stands over Columns[i], so the leaves keep their order. The form
+    /// keeps clones of the nodes it is given.
     /// </summary>
     public partial class MutilColumnSetForm : Form
     {
@@ -82,7 +83,8 @@ namespace talraLin
 
         /// <summary>
         /// Puts the checked nodes that are siblings of the first one (or the selected node when none
-        /// is checked) under a new parent node placed where the first of them stood.
+        /// is checked) under a new parent node placed where the first of them stood. They must stand
+        /// next to each other, so the leaves keep their order; with a gap nothing is grouped.
         /// </summary>
         private void btnGroup_Click(object sender, EventArgs e)
         {
@@ -93,6 +95,8 @@ namespace talraLin
             if (nodes.Count == 0) return;
             TreeNodeCollection siblings = SiblingsOf(nodes[0]);
             nodes.RemoveAll(delegate(TreeNode n) { return SiblingsOf(n) != siblings; });
+            for (int i = 1; i < nodes.Count; i++)
+                if (nodes[i].Index != nodes[i - 1].Index + 1) return;
             TreeNode group = new TreeNode(txtCaption.Text.Trim() == "" ? "分组" : txtCaption.Text.Trim());
             siblings.Insert(nodes[0].Index, group);
             foreach (TreeNode n in nodes)
@@ -131,28 +135,6 @@ namespace talraLin
                 n.Remove();
                 siblings.Insert(index++, n);
             }
-        }
-
-        private void btnUp_Click(object sender, EventArgs e)
-        {
-            MoveSelected(-1);
-        }
-
-        private void btnDown_Click(object sender, EventArgs e)
-        {
-            MoveSelected(1);
-        }
-
-        private void MoveSelected(int step)
-        {
-            TreeNode node = tvColumns.SelectedNode;
-            if (node == null) return;
-            TreeNodeCollection siblings = SiblingsOf(node);
-            int index = node.Index + step;
-            if (index < 0 || index >= siblings.Count) return;
-            node.Remove();
-            siblings.Insert(index, node);
-            tvColumns.SelectedNode = node;
         }
 
         private void btnOK_Click(object sender, EventArgs e)

@@ -1,6 +1,6 @@
 /*
- * Stand-in for the five user32.dll functions that talraLin calls (AnimateWindow, GetWindowDC,
- * ReleaseDC, keybd_event, SendMessage). Under Mono, DllImport("user32.dll") resolves to a
+ * Stand-in for the four user32.dll functions that talraLin calls (AnimateWindow, GetWindowDC,
+ * ReleaseDC, keybd_event). Under Mono, DllImport("user32.dll") resolves to a
  * libuser32.so beside the calling assembly; the build compiles this file into that library.
  * There is no Win32 window system here, so none of them does any window work.
  */
@@ -17,6 +17,3 @@ int ReleaseDC(void *hwnd, intptr_t hdc) { return 1; }
 
 /* altaTecDateTimePicker's synthetic Alt+Down: no keyboard queue to post to. */
 void keybd_event(unsigned char vk, unsigned char scan, unsigned int flags, uintptr_t extra) { }
-
-/* Declared by FuncContextMenu: no window receives the message. */
-int SendMessage(void *hwnd, int msg, int wparam, int lparam) { return 0; }

@@ -79,12 +79,13 @@ namespace talraLin.Tests
         }
 
         [Fact]
-        public void MutilColumnEditor_RenamesMovesAndUngroupsHeaderNodes()
+        public void MutilColumnEditor_RenamesAndUngroupsHeaderNodes_GroupsOnlyAdjacentNodes()
         {
             MutilColumnDGV grid = new MutilColumnDGV();
             grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = "a", HeaderText = "A" });
             grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = "b", HeaderText = "B" });
-            grid.ColumnTree.AddRange(new[] { new TreeNode("组", new[] { new TreeNode("A") { Name = "a" }, new TreeNode("B") { Name = "b" } }) });
+            grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = "c", HeaderText = "C" });
+            grid.ColumnTree.AddRange(new[] { new TreeNode("组", new[] { new TreeNode("A") { Name = "a" }, new TreeNode("B") { Name = "b" } }), new TreeNode("C") { Name = "c" } });
             PropertyDescriptor tree = TypeDescriptor.GetProperties(grid)["ColumnTree"];
             System.Drawing.Design.UITypeEditor editor = (System.Drawing.Design.UITypeEditor)tree.GetEditor(typeof(System.Drawing.Design.UITypeEditor));
             object result = null;
@@ -94,15 +95,19 @@ namespace talraLin.Tests
                 TreeView view = Ui.Find<TreeView>(f, "tvColumns");
                 view.SelectedNode = view.Nodes[0];
                 Ui.Find<Button>(f, "btnUngroup").PerformClick();
+                // A and C have B between them: grouping them would put C's caption over B's data
+                view.Nodes[0].Checked = true;
+                view.Nodes[2].Checked = true;
+                Ui.Find<Button>(f, "btnGroup").PerformClick();
+                Assert.Equal(3, view.Nodes.Count);
                 view.SelectedNode = view.Nodes[1];
-                Ui.Find<Button>(f, "btnUp").PerformClick();
                 Ui.Find<TextBox>(f, "txtCaption").Text = "乙";
                 Ui.Find<Button>(f, "btnRename").PerformClick();
                 Ui.Find<Button>(f, "btnOK").PerformClick();
             }, () => result = editor.EditValue(context, context, grid.ColumnTree));
             tree.SetValue(grid, result);
-            Assert.Equal(new[] { "乙", "A" }, grid.ColumnTree.Cast<TreeNode>().Select(n => n.Text).ToArray());
-            Assert.Equal(new[] { "b", "a" }, grid.NadirColumnList.Cast<TreeNode>().Select(n => n.Name).ToArray());
+            Assert.Equal(new[] { "A", "乙", "C" }, grid.ColumnTree.Cast<TreeNode>().Select(n => n.Text).ToArray());
+            Assert.Equal(new[] { "a", "b", "c" }, grid.NadirColumnList.Cast<TreeNode>().Select(n => n.Name).ToArray());
         }
 
         [Fact]

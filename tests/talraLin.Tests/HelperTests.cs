@@ -148,16 +148,16 @@ namespace talraLin.Tests
                 rig.Table.Rows.Add("a", 2, 5m);
                 rig.Click(rig.HeaderPopup(0), "过滤");
                 DgvFilterManager filters = rig.Field<DgvFilterManager>(rig.Helper.DgvFuncContextMenu, "_dgvFilterManager");
-                Assert.Equal(new[] { "O'Neil", "a", "c" }, filters._checkedList.Items.Cast<string>().OrderBy(s => s, StringComparer.Ordinal).ToArray());
-                filters._checkedList.SetItemChecked(filters._checkedList.Items.IndexOf("c"), false);
-                filters._btnOk.PerformClick();
+                Assert.Equal(new[] { "O'Neil", "a", "c" }, rig.Field<CheckedListBox>(filters, "_checkedList").Items.Cast<string>().OrderBy(s => s, StringComparer.Ordinal).ToArray());
+                rig.Field<CheckedListBox>(filters, "_checkedList").SetItemChecked(rig.Field<CheckedListBox>(filters, "_checkedList").Items.IndexOf("c"), false);
+                rig.Field<Button>(filters, "_btnOk").PerformClick();
                 Assert.True(filters[0].Active);
                 Assert.Equal(new[] { "a", "O'Neil", "a" }, rig.Names());
 
                 rig.Click(rig.HeaderPopup(1), "过滤");
-                for (int i = 0; i < filters._checkedList.Items.Count; i++)
-                    filters._checkedList.SetItemChecked(i, (string)filters._checkedList.Items[i] == "2");
-                filters._btnOk.PerformClick();
+                for (int i = 0; i < rig.Field<CheckedListBox>(filters, "_checkedList").Items.Count; i++)
+                    rig.Field<CheckedListBox>(filters, "_checkedList").SetItemChecked(i, (string)rig.Field<CheckedListBox>(filters, "_checkedList").Items[i] == "2");
+                rig.Field<Button>(filters, "_btnOk").PerformClick();
                 Assert.Equal(new[] { "O'Neil", "a" }, rig.Names());
                 Assert.Null(filters[2]);
                 rig.Grid.Refresh();
@@ -165,10 +165,10 @@ namespace talraLin.Tests
 
                 // reopening shows the filter's values checked; checking every value makes it inactive
                 rig.Click(rig.HeaderPopup(1), "过滤");
-                Assert.Equal(1, filters._checkedList.CheckedItems.Count);
-                for (int i = 0; i < filters._checkedList.Items.Count; i++)
-                    filters._checkedList.SetItemChecked(i, true);
-                filters._btnOk.PerformClick();
+                Assert.Equal(1, rig.Field<CheckedListBox>(filters, "_checkedList").CheckedItems.Count);
+                for (int i = 0; i < rig.Field<CheckedListBox>(filters, "_checkedList").Items.Count; i++)
+                    rig.Field<CheckedListBox>(filters, "_checkedList").SetItemChecked(i, true);
+                rig.Field<Button>(filters, "_btnOk").PerformClick();
                 Assert.False(filters[1].Active);
                 Assert.Equal(new[] { "a", "O'Neil", "a" }, rig.Names());
 
@@ -185,14 +185,16 @@ namespace talraLin.Tests
             {
                 Ui.Raise(rig.Grid, "OnMouseUp", Ui.Mouse(MouseButtons.Right, 3, 3));
                 DataGridViewColumnSelector chooser = rig.Field<DataGridViewColumnSelector>(rig.Helper, "dgcs");
-                Assert.True(chooser._popup.Visible);
-                Assert.Equal(new[] { "数量", "单价" }, chooser._checkedList.Items.Cast<object>().Select(o => o.ToString()).ToArray());
-                Assert.Equal(2, chooser._checkedList.CheckedItems.Count);
-                chooser._checkedList.SetItemChecked(0, false);
+                ToolStripDropDown popup = rig.Field<ToolStripDropDown>(chooser, "_popup");
+                CheckedListBox list = rig.Field<CheckedListBox>(chooser, "_checkedList");
+                Assert.True(popup.Visible);
+                Assert.Equal(new[] { "数量", "单价" }, list.Items.Cast<object>().Select(o => o.ToString()).ToArray());
+                Assert.Equal(2, list.CheckedItems.Count);
+                list.SetItemChecked(0, false);
                 Assert.False(rig.Grid.Columns["colQty"].Visible);
-                chooser._checkedList.SetItemChecked(0, true);
+                list.SetItemChecked(0, true);
                 Assert.True(rig.Grid.Columns["colQty"].Visible);
-                chooser._popup.Close();
+                popup.Close();
             }
         }
     }

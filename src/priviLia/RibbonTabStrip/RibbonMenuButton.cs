@@ -3,7 +3,7 @@ using System.Windows.Forms;
 namespace priviLia.RibbonTabStrip
 {
     /// <summary>
-    /// The button type whose assembly holds the toolbox images named by CaptionPanel.
+    /// The type that CaptionPanel's ToolboxBitmap attribute names.
     /// </summary>
     public class RibbonMenuButton : Button
     {
