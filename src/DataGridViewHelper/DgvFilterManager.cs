@@ -45,8 +45,9 @@ namespace DataGridViewHelper
         }
 
         /// <summary>
-        /// Opens a popup under the column's header listing its distinct values, checked while the
-        /// filter keeps them. OK applies the checked values; Cancel changes nothing.
+        /// Opens a popup under the column's header listing its distinct texts, checked while the
+        /// filter keeps any of their values. OK keeps every value of the checked texts; Cancel
+        /// changes nothing.
         /// </summary>
         public void ShowPopup(int colIndex)
         {
@@ -63,26 +64,34 @@ namespace DataGridViewHelper
                     ColumnFilterAdding(this, new ColumnFilterEventArgs(col, filter));
             }
 
-            // Distinct values of the whole table, so values hidden by any filter can be checked again.
-            List<object> values = new List<object>();
+            // Distinct texts of the whole table, so values hidden by any filter can be checked again.
+            // Each text keeps every value that shows as it (1.001 and 1.004 both show as "1.00").
+            List<List<object>> values = new List<List<object>>();
             List<string> texts = new List<string>();
+            int count = 0;
             foreach (DataRow row in dt.Rows)
             {
                 if (row.RowState == DataRowState.Deleted) continue;
                 object value = row[col.DataPropertyName];
                 string text = FormatValue(col, value);
-                if (texts.Contains(text)) continue;
-                int i = 0;
-                while (i < texts.Count && string.Compare(texts[i], text, StringComparison.CurrentCulture) < 0) i++;
-                texts.Insert(i, text);
-                values.Insert(i, value);
+                int i = texts.IndexOf(text);
+                if (i < 0)
+                {
+                    i = 0;
+                    while (i < texts.Count && string.Compare(texts[i], text, StringComparison.CurrentCulture) < 0) i++;
+                    texts.Insert(i, text);
+                    values.Insert(i, new List<object>());
+                }
+                if (values[i].Contains(value)) continue;
+                values[i].Add(value);
+                count++;
             }
 
             _checkedList = new CheckedListBox();
             _checkedList.CheckOnClick = true;
             _checkedList.Dock = DockStyle.Fill;
             for (int i = 0; i < texts.Count; i++)
-                _checkedList.Items.Add(texts[i], !filter.Active || filter.Values.Contains(values[i]));
+                _checkedList.Items.Add(texts[i], !filter.Active || values[i].Exists(delegate(object v) { return filter.Values.Contains(v); }));
             _btnOk = new Button();
             _btnOk.Text = "确定";
             _btnOk.Dock = DockStyle.Right;
@@ -95,21 +104,27 @@ namespace DataGridViewHelper
             buttons.Controls.Add(_btnOk);
             buttons.Controls.Add(btnCancel);
             Panel panel = new Panel();
+            // The popup shows in the grid's font rather than the drop-down's own.
+            panel.Font = _dataGridView.Font;
             panel.Size = new Size(Math.Max(col.Width, 160), 220);
             panel.Controls.Add(_checkedList);
             panel.Controls.Add(buttons);
 
             ToolStripDropDown popup = new ToolStripDropDown();
             popup.Padding = Padding.Empty;
-            popup.Items.Add(new ToolStripControlHost(panel));
+            // The host takes the panel's size: sized from the panel's docked children it can be empty.
+            ToolStripControlHost host = new ToolStripControlHost(panel);
+            host.AutoSize = false;
+            host.Size = panel.Size;
+            popup.Items.Add(host);
             CheckedListBox list = _checkedList;
             _btnOk.Click += delegate
             {
                 List<object> kept = new List<object>();
                 for (int i = 0; i < list.Items.Count; i++)
-                    if (list.GetItemChecked(i)) kept.Add(values[i]);
+                    if (list.GetItemChecked(i)) kept.AddRange(values[i]);
                 filter.Values = kept;
-                filter.Active = kept.Count < values.Count;
+                filter.Active = kept.Count < count;
                 popup.Close();
                 ApplyFilters();
             };

@@ -146,18 +146,28 @@ namespace talraLin.Tests
             using (Rig rig = new Rig())
             {
                 rig.Table.Rows.Add("a", 2, 5m);
+                rig.Table.Rows.Add("d", 8, 1.004m);
                 rig.Click(rig.HeaderPopup(0), "过滤");
+                Ui.Pump();
                 DgvFilterManager filters = rig.Field<DgvFilterManager>(rig.Helper.DgvFuncContextMenu, "_dgvFilterManager");
-                Assert.Equal(new[] { "O'Neil", "a", "c" }, rig.Field<CheckedListBox>(filters, "_checkedList").Items.Cast<string>().OrderBy(s => s, StringComparer.Ordinal).ToArray());
-                rig.Field<CheckedListBox>(filters, "_checkedList").SetItemChecked(rig.Field<CheckedListBox>(filters, "_checkedList").Items.IndexOf("c"), false);
-                rig.Field<Button>(filters, "_btnOk").PerformClick();
+                Func<CheckedListBox> list = () => rig.Field<CheckedListBox>(filters, "_checkedList");
+                Func<Button> ok = () => rig.Field<Button>(filters, "_btnOk");
+                // the popup shows the list and its buttons under the header
+                Rectangle header = rig.Grid.RectangleToScreen(rig.Grid.GetCellDisplayRectangle(0, -1, false));
+                Rectangle shown = list().RectangleToScreen(list().ClientRectangle);
+                Assert.True(shown.Width > 100 && shown.Height > 100 && shown.Top >= header.Bottom);
+                Assert.True(Ui.Near(list().BackColor, Ui.ScreenPixel(list(), shown.Width / 2, shown.Height - 5)));
+                Assert.True(Ui.Near(ok().BackColor, Ui.ScreenPixel(ok(), 5, 5)));
+                Assert.Equal(new[] { "O'Neil", "a", "c", "d" }, list().Items.Cast<string>().OrderBy(s => s, StringComparer.Ordinal).ToArray());
+                list().SetItemChecked(list().Items.IndexOf("c"), false);
+                ok().PerformClick();
                 Assert.True(filters[0].Active);
-                Assert.Equal(new[] { "a", "O'Neil", "a" }, rig.Names());
+                Assert.Equal(new[] { "a", "O'Neil", "a", "d" }, rig.Names());
 
                 rig.Click(rig.HeaderPopup(1), "过滤");
-                for (int i = 0; i < rig.Field<CheckedListBox>(filters, "_checkedList").Items.Count; i++)
-                    rig.Field<CheckedListBox>(filters, "_checkedList").SetItemChecked(i, (string)rig.Field<CheckedListBox>(filters, "_checkedList").Items[i] == "2");
-                rig.Field<Button>(filters, "_btnOk").PerformClick();
+                for (int i = 0; i < list().Items.Count; i++)
+                    list().SetItemChecked(i, (string)list().Items[i] == "2");
+                ok().PerformClick();
                 Assert.Equal(new[] { "O'Neil", "a" }, rig.Names());
                 Assert.Null(filters[2]);
                 rig.Grid.Refresh();
@@ -165,16 +175,28 @@ namespace talraLin.Tests
 
                 // reopening shows the filter's values checked; checking every value makes it inactive
                 rig.Click(rig.HeaderPopup(1), "过滤");
-                Assert.Equal(1, rig.Field<CheckedListBox>(filters, "_checkedList").CheckedItems.Count);
-                for (int i = 0; i < rig.Field<CheckedListBox>(filters, "_checkedList").Items.Count; i++)
-                    rig.Field<CheckedListBox>(filters, "_checkedList").SetItemChecked(i, true);
-                rig.Field<Button>(filters, "_btnOk").PerformClick();
+                Assert.Equal(1, list().CheckedItems.Count);
+                for (int i = 0; i < list().Items.Count; i++)
+                    list().SetItemChecked(i, true);
+                ok().PerformClick();
                 Assert.False(filters[1].Active);
-                Assert.Equal(new[] { "a", "O'Neil", "a" }, rig.Names());
+                Assert.Equal(new[] { "a", "O'Neil", "a", "d" }, rig.Names());
 
                 rig.Click(rig.HeaderPopup(0), "取消所有过滤");
                 Assert.False(filters[0].Active);
-                Assert.Equal(4, rig.Names().Length);
+                Assert.Equal(5, rig.Names().Length);
+
+                // 1 and 1.004 both show as "1.00": keeping that text keeps both rows
+                rig.Click(rig.HeaderPopup(2), "过滤");
+                Assert.Equal(new[] { "1.00", "2.50", "3.00", "5.00" }, list().Items.Cast<string>().ToArray());
+                for (int i = 0; i < list().Items.Count; i++)
+                    list().SetItemChecked(i, i == 0);
+                ok().PerformClick();
+                Assert.Equal(new[] { "c", "d" }, rig.Names());
+                rig.Click(rig.HeaderPopup(2), "过滤");
+                Assert.Equal(new[] { "1.00" }, list().CheckedItems.Cast<string>().ToArray());
+                ok().PerformClick();
+                Assert.Equal(new[] { "c", "d" }, rig.Names());
             }
         }
 
