@@ -128,7 +128,11 @@ namespace talraLin
         private void BuildTree()
         {
             if (_table != null)
+            {
                 _table.ColumnChanged -= new DataColumnChangeEventHandler(_table_ColumnChanged);
+                _table.RowChanged -= new DataRowChangeEventHandler(_table_RowChanged);
+                _table.RowDeleted -= new DataRowChangeEventHandler(_table_RowDeleted);
+            }
             Rows.Clear();
             _roots.Clear();
             _nodeOfRow.Clear();
@@ -136,6 +140,8 @@ namespace talraLin
             _table = view == null ? null : view.Table;
             if (_table == null) return;
             _table.ColumnChanged += new DataColumnChangeEventHandler(_table_ColumnChanged);
+            _table.RowChanged += new DataRowChangeEventHandler(_table_RowChanged);
+            _table.RowDeleted += new DataRowChangeEventHandler(_table_RowDeleted);
 
             if (Columns.Count == 0)
             {
@@ -431,6 +437,22 @@ namespace talraLin
             TreeGridNode node;
             if (_writing || !_nodeOfRow.TryGetValue(e.Row, out node) || node.Index < 0) return;
             FillCells(node);
+        }
+
+        /// <summary>
+        /// A row added to the table shows in the tree: the tree is built again, expanded.
+        /// </summary>
+        private void _table_RowChanged(object sender, DataRowChangeEventArgs e)
+        {
+            if (e.Action == DataRowAction.Add) BuildTree();
+        }
+
+        /// <summary>
+        /// A row deleted from the table leaves the tree: the tree is built again, expanded.
+        /// </summary>
+        private void _table_RowDeleted(object sender, DataRowChangeEventArgs e)
+        {
+            BuildTree();
         }
         #endregion
     }

@@ -76,6 +76,19 @@ namespace talraLin.Tests
                 Ui.Raise(bar, "OnScroll", new ScrollEventArgs(ScrollEventType.SmallIncrement, 0, 3));
                 Assert.Equal(Begin.AddDays(1), gantt.BeginTime);
 
+                // a task added under 开发 shows in the tree and the chart; a deleted one leaves both
+                Rectangle all = new Rectangle(0, 0, gantt.Width, gantt.Height);
+                using (Bitmap before = Ui.Paint(gantt))
+                {
+                    t.Rows.Add("6", "3", "010202", "接口", Begin.AddDays(8), Begin.AddDays(9));
+                    Assert.Equal("接口", tgv.GetDataRowForNode(4)["Task_Name"]);
+                    using (Bitmap added = Ui.Paint(gantt))
+                        Assert.False(Ui.Same(before, added, all));
+                    t.Rows[3].Delete();
+                    Assert.Equal(new[] { "项目", "设计", "开发", "接口", "验收" }, tgv.Rows.Cast<DataGridViewRow>().Select(r => (string)tgv.GetDataRowForNode(r.Index)["Task_Name"]).ToArray());
+                    Ui.Paint(gantt).Dispose();
+                }
+
                 int repaints = 0;
                 gantt.Invalidated += (s, e) => repaints++;
                 ((TreeGridNode)tgv.Rows[0]).Collapse();
@@ -175,6 +188,9 @@ namespace talraLin.Tests
             Assert.Equal(System.Drawing.Design.UITypeEditorEditStyle.DropDown, editor.GetEditStyle(null));
             EditorHost host = new EditorHost(null, c => ((ListBox)c).SelectedItem = HatchStyle.Cross);
             Assert.Equal(HatchStyle.Cross, editor.EditValue(host, host, HatchStyle.Horizontal));
+            // closing the list without a pick keeps the current value
+            host = new EditorHost(null, c => { });
+            Assert.Equal(HatchStyle.Horizontal, editor.EditValue(host, host, HatchStyle.Horizontal));
         }
     }
 }
