@@ -121,6 +121,7 @@ namespace Example
             ribbon.Name = "ribbon";
             ribbon.Location = new Point(1010, 10);
             ribbon.Size = new Size(360, 230);
+            ribbon.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
 
             // the small controls, the Validator and WaitProcess
             int x = 1090, y = 260;

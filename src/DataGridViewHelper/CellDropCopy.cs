@@ -734,9 +734,8 @@ namespace DataGridViewHelper
                 int i = 0;
                 foreach (ColRelation ite in lsColRelation)
                 {
-                    // Items are newly built, so this reference check never matches and the column
-                    // itself is listed too.
-                    if (object.ReferenceEquals(ite, crInst))
+                    // Items are newly built, so the column being edited is recognised by its name.
+                    if (ite.ColName == crInst.ColName)
                         continue;
                     i = clb.Items.Add(ite);
                     if (crInst.OtherRelationCol == null)

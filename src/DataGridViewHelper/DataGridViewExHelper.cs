@@ -837,8 +837,9 @@ namespace DataGridViewHelper
 
         /// <summary>
         /// Applies each ListCSI formula as a DataColumn expression on the bound table whenever the
-        /// data source changes. Entries with an empty expression are skipped. DataColName must name
-        /// an existing column of that table.
+        /// data source changes, and makes the grid column GridColName read-only as GridColReadOnly
+        /// says. Entries with an empty expression are skipped. DataColName must name an existing
+        /// column of that table.
         /// </summary>
         void _dataGridView_DataSourceChanged(object sender, EventArgs e)
         {
@@ -847,7 +848,11 @@ namespace DataGridViewHelper
             foreach (ComputeSetInfo item in this.ListCSI)
             {
                 if (item.ColExpression != "")
+                {
                     dt.Columns[item.DataColName].Expression = item.ColExpression;
+                    if (item.GridColName != null && _dataGridView.Columns.Contains(item.GridColName))
+                        _dataGridView.Columns[item.GridColName].ReadOnly = item.GridColReadOnly;
+                }
             }
         }
 

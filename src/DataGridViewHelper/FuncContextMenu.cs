@@ -1108,6 +1108,8 @@ namespace DataGridViewHelper
                     value[i, 0] = cols[i].HeaderText;
                     for (int j = 0; j < dgv.RowCount; j++)
                     {
+                        // The new-row placeholder is always last and is left out, as in ExportXls.
+                        if (dgv.Rows[j].IsNewRow) break;
                         int colIndex = cols[i].Index;
                         if (dgv[colIndex, j].ValueType == typeof(string))
                         {

@@ -1318,7 +1318,8 @@ namespace talraLin
                 lb.Tag = frmsev;
 
                 frmsev.DropDownControl(lb);
-                value = lb.SelectedItem;
+                // Closing the list without a pick keeps the current value.
+                if (lb.SelectedItem != null) value = lb.SelectedItem;
                 return base.EditValue(context, provider, value);
             }
 

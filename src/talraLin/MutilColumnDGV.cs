@@ -124,6 +124,8 @@ namespace talraLin
             set 
             {
                 _eachColumnHeigt = value;
+                // Reassigning the depth reruns the header height calculation for the new heights.
+                ColumnDeep = _columnDeep;
             }
         }
         internal TreeNodeCollection GetDefaulSetting()
@@ -368,7 +370,7 @@ namespace talraLin
                 // it. A node at level 2 with heights {20, 30} starts 50 pixels below the cell top.
                 for (int i = 0; i <= node.Level - 1 && i<_eachColumnHeigt.Count; i++)
                 {
-                    if (_eachColumnHeigt[i] < 8)
+                    if (_eachColumnHeigt[i] <= 8)
                     {
                         start += _columnHeight;
                     }
@@ -382,7 +384,7 @@ namespace talraLin
             }
             if (_eachColumnHeigt != null && level-1 <= _eachColumnHeigt.Count -1)
             {
-                if (_eachColumnHeigt[node.Level] < 8)
+                if (_eachColumnHeigt[node.Level] <= 8)
                 {
                     height = _columnHeight;
                 }

@@ -131,11 +131,12 @@ namespace talraLin
             Color DefaultBackColor;
             Color GridColor;
             Pen pen;
-            // GetHashCode on an enum returns its underlying value, so these tests match the whole
-            // state combination exactly. Any extra state flag falls through to the default cell
-            // colour.
-            if (e.State.GetHashCode() == 97 ||   //Normal
-                e.State.GetHashCode() == 105)    //Selected
+            // The tests match the whole state combination exactly, leaving out ResizableSet, which
+            // only records that Resizable was set explicitly (Mono sets it on every row). Any other
+            // extra state flag falls through to the default cell colour.
+            int state = (int)(e.State & ~DataGridViewElementStates.ResizableSet);
+            if (state == 97 ||   //Normal
+                state == 105)    //Selected
             {
                 GridColor = ct.GridColor;
                 DefaultBackColor = ct.ActiveCellColor;
@@ -145,7 +146,7 @@ namespace talraLin
             {
                 GridColor = ct.GridColor;
                 pen = new Pen(GridColor, 1);
-                if (e.State.GetHashCode() == 109)   //ReadOnly
+                if (state == 109)   //ReadOnly
                 {
                     DefaultBackColor = ct.ReadonlyCellColor;
                 }
@@ -160,7 +161,7 @@ namespace talraLin
 
             Renderer render = new Renderer();
             // The hover shading is drawn over the plain fill and only in this one state.
-            if (e.State.GetHashCode() == 97) //normal state is selected when mouse enter the row
+            if (state == 97) //normal state is selected when mouse enter the row
             {
                 render.Fill3DRectangle(e.RowBounds, Renderer.RenderingMode.Office2007OrangeHover, e.Graphics);
             }

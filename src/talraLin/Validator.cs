@@ -427,9 +427,9 @@ namespace talraLin
                 foreach (DataGridViewRow row in dgv.Rows)
                 {
                     if (row.IsNewRow) continue;
-                    // Null cells are skipped. The parse has no catch here, so a non-numeric cell
-                    // value throws to the caller of Validate.
-                    if (row.Cells[(ctl as DataGridViewColumn).Name].Value != null && decimal.Parse(row.Cells[(ctl as DataGridViewColumn).Name].Value.ToString()) == 0)
+                    // Null and DBNull (empty bound) cells are skipped. The parse has no catch here,
+                    // so a non-numeric cell value throws to the caller of Validate.
+                    if (row.Cells[(ctl as DataGridViewColumn).Name].Value != null && row.Cells[(ctl as DataGridViewColumn).Name].Value != DBNull.Value && decimal.Parse(row.Cells[(ctl as DataGridViewColumn).Name].Value.ToString()) == 0)
                     {
                         if (strErrorMsg == null || strErrorMsg.Trim().Length == 0)
                         {
@@ -485,9 +485,9 @@ namespace talraLin
                 foreach (DataGridViewRow row in dgv.Rows)
                 {
                     if (row.IsNewRow) continue;
-                    // Null cells are skipped, and a non-numeric cell value throws to the caller,
-                    // as in the not-zero check.
-                    if (row.Cells[(ctl as DataGridViewColumn).Name].Value != null && decimal.Parse(row.Cells[(ctl as DataGridViewColumn).Name].Value.ToString()) < 0)
+                    // Null and DBNull cells are skipped, and a non-numeric cell value throws to the
+                    // caller, as in the not-zero check.
+                    if (row.Cells[(ctl as DataGridViewColumn).Name].Value != null && row.Cells[(ctl as DataGridViewColumn).Name].Value != DBNull.Value && decimal.Parse(row.Cells[(ctl as DataGridViewColumn).Name].Value.ToString()) < 0)
                     {
                         if (strErrorMsg == null || strErrorMsg.Trim().Length == 0)
                         {

@@ -25,6 +25,11 @@ namespace talraLin
         /// only DoCloseJob sets it back, so repeated WaitShow calls start at most one window.
         /// </summary>
         private bool sFlog = true;
+        /// <summary>
+        /// Set when WaitClose comes before the thread has created the window, so the window is
+        /// closed as soon as it is shown. WaitShow clears it.
+        /// </summary>
+        private volatile bool closeFirst = false;
 
         /// <summary>
         /// 构造函数
@@ -123,6 +128,7 @@ namespace talraLin
 
                         // ShowDialog blocks this thread until the window closes, so the handlers
                         // below are attached only after it has closed.
+                        waitMess.Shown += new EventHandler(waitMess_Shown);
                         if (!waitMess.Visible)
                             waitMess.ShowDialog();
 
@@ -138,6 +144,7 @@ namespace talraLin
                     else
                     {
                         waitMess.StartPosition = FormStartPosition.CenterScreen;
+                        waitMess.Shown += new EventHandler(waitMess_Shown);
                         if (!waitMess.Visible)
                             waitMess.ShowDialog();
                     }
@@ -147,6 +154,15 @@ namespace talraLin
             {
                 MessageBox.Show(ee.Message);
             }
+        }
+
+        /// <summary>
+        /// A close that came while the window was being created closes it as soon as its message
+        /// loop runs.
+        /// </summary>
+        void waitMess_Shown(object sender, EventArgs e)
+        {
+            if (closeFirst) waitMess.BeginInvoke(new CloseFormDelegate(DoCloseJob));
         }
 
         /// <summary>
@@ -303,6 +319,7 @@ namespace talraLin
                 if (sFlog == true)
                 {
                     sFlog = false;
+                    closeFirst = false;
 
                     if (!string.IsNullOrEmpty(msg))
                     {
@@ -353,8 +370,8 @@ namespace talraLin
             {
                 if (!waitMess.IsDisposed)
                 {
-                    // A form that has not yet been created is left alone, and sFlog stays false,
-                    // so a close that comes before the thread has shown the window does nothing.
+                    // A form that has not yet been created is only marked, and the thread closes it
+                    // once shown.
                     if (waitMess.Created)
                     {
                         sFlog = true;
@@ -363,6 +380,8 @@ namespace talraLin
                         waitMess.Close();//关闭窗口
                         waitMess.Dispose();
                     }
+                    else
+                        closeFirst = true;
                 }
             }
             catch (ThreadAbortException ee)

@@ -246,7 +246,10 @@ namespace talraLin.Tests
                 form.Dispose();
             }
 
-            // SampleChart starts the drawing program from the program's own folder.
+            // SampleChart starts the drawing program from the program's own folder. Under Mono,
+            // Process.Start drops the backslashes of the Windows paths it passes, so the drawing
+            // program writes its files elsewhere and no data file comes back: these events come
+            // from SampleChart's "data file gone" branch, not from loading a picture.
             string output = Ui.RunAppHost("SampleChart");
             Assert.Contains("changed", output);
             Assert.Contains("ended", output);
@@ -272,6 +275,13 @@ namespace talraLin.Tests
                 wp.WaitClose();
                 for (int i = 0; i < 200 && !shown.IsDisposed; i++) Ui.Pump();
                 Assert.True(shown.IsDisposed);
+
+                // a close that comes before the window is up leaves no window
+                wp = new WaitProcess(grid);
+                wp.WaitShow("导出中...");
+                wp.WaitClose();
+                for (int i = 0; i < 40; i++) Ui.Pump();
+                Assert.DoesNotContain(Ui.OpenForms(), f => f is WaitingForm && f.Visible);
             }
             finally
             {
@@ -309,6 +319,13 @@ namespace talraLin.Tests
                 panel.CanCollapse = false;
                 Ui.Raise(caption, "OnMouseClick", Ui.Mouse(MouseButtons.Left, 5, 8));
                 Assert.False(panel.Collapsed);
+
+                // the caption's image and background, set on the panel, reach the caption bar
+                Bitmap image = new Bitmap(16, 16), back = new Bitmap(8, 8);
+                panel.CaptionImage = image;
+                panel.CaptionBackGround = back;
+                Assert.Same(image, caption.CaptionImage);
+                Assert.Same(back, caption.BackgroundImage);
             }
             finally
             {

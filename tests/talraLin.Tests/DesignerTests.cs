@@ -12,18 +12,6 @@ using Xunit;
 
 namespace talraLin.Tests
 {
-    /// <summary>
-    /// Stands in for the host program's design surface, which ValidateSettingEditor looks for by
-    /// its type name and asks for the controls' descriptions.
-    /// </summary>
-    public class altaTecSurface : Control
-    {
-        public Dictionary<string, string> GetCtrlDescDicForVali(ComponentCollection components)
-        {
-            return new Dictionary<string, string> { { "tbName", "名称" } };
-        }
-    }
-
     public class DesignerTests
     {
         [Fact]
@@ -56,13 +44,13 @@ namespace talraLin.Tests
         public void ValidateSettingEditor_EditsTheRulesOfTheFormsControlsAndColumns()
         {
             Container container = new Container();
-            TextBox box = new TextBox();
+            TextBox box = new TextBox { AccessibleDescription = "名称" };
             DataGridView grid = new DataGridView { Name = "grid" };
             grid.Columns.Add(new DataGridViewTextBoxColumn { Name = "colQty", DataPropertyName = "qty", HeaderText = "数量" });
             Validator validator = new Validator();
             container.Add(box, "tbName");
             container.Add(grid, "grid");
-            container.Add(new altaTecSurface(), "surface");
+            container.Add(new Stubs.altaTecSurface(), "surface");
             container.Add(validator, "validator");
             List<ValidateInfo> rules = new List<ValidateInfo> { new ValidateInfo(ValidateTypes.MustRightZero, "", "") { CtrlName = "grid|colQty|qty" } };
 
@@ -72,6 +60,7 @@ namespace talraLin.Tests
                 DataTable table = (DataTable)settings.DataSource;
                 Assert.Equal(new[] { "grid|colQty|qty", "tbName", "grid" }, table.Rows.Cast<DataRow>().Select(r => (string)r["ctrlname"]).ToArray());
                 Assert.Equal("名称", table.Rows[1]["ctrlDesc"]);
+                Assert.Equal("grid", table.Rows[2]["ctrlDesc"]);
                 Assert.Equal("大于0", table.Rows[0]["valiType"]);
                 table.Rows[1]["notEmpty"] = true;
                 table.Rows[1]["valiType"] = "正则表达式";

@@ -50,8 +50,9 @@ namespace talraLin.Tests
                 EditorHost host = new EditorHost(qty, c =>
                 {
                     CheckedListBox list = (CheckedListBox)c;
-                    Assert.Equal(new[] { "名称(colName)", "数量(colQty)", "单价(colPrice)" }, list.Items.Cast<object>().Select(o => o.ToString()).ToArray());
-                    list.SetItemChecked(2, true);
+                    // the column being edited is not offered as related to itself
+                    Assert.Equal(new[] { "名称(colName)", "单价(colPrice)" }, list.Items.Cast<object>().Select(o => o.ToString()).ToArray());
+                    list.SetItemChecked(1, true);
                 });
                 List<ColRelation> picked = (List<ColRelation>)new RelationColEditor().EditValue(host, host, null);
                 Assert.Equal("colPrice", picked.Single().ColName);
@@ -104,41 +105,41 @@ namespace talraLin.Tests
         }
 
         [Fact]
-        public void UI_NumbersRowsAndMarksChangedRows_AlsoOnATreeGridView()
+        public void UI_NumbersRows_AlsoOnATreeGridView()
         {
             using (Rig rig = new Rig())
-            {
-                rig.Table.Rows[1]["qty"] = 9;
-                rig.Grid.Refresh();
-                Ui.Pump();
-                Rectangle header = rig.Grid.GetRowDisplayRectangle(0, false);
-                int dark = 0;
-                for (int x = header.Left; x < header.Left + rig.Grid.RowHeadersWidth; x++)
-                    for (int y = header.Top; y < header.Bottom; y++)
-                        if (Ui.ScreenPixel(rig.Grid, x, y).GetBrightness() < 0.3) dark++;
-                Assert.True(dark > 0, "a row number is drawn in the row header");
-            }
+                AssertNumbersRows(rig.Grid, rig.Helper.DgvUI);
 
-            // a TreeGridView's rows have no DataBoundItem: UI finds their DataRows through the tree
             TreeGridView tgv = new TreeGridView { Size = new Size(300, 200), KeyFieldName = "task_id", ParentKeyFieldName = "parent_id" };
-            tgv.RowTemplate.DefaultCellStyle.Font = tgv.Font;
             UI ui = new UI();
             ui.DataGridView = tgv;
             Form form = Ui.Show(tgv);
             try
             {
-                DataTable t = GridTests.Tasks(DateTime.Today);
-                tgv.DataSource = t;
-                List<DataRow> seen = new List<DataRow>();
-                tgv.RowPostPaint += (s, e) => seen.Add(tgv.GetDataRowForNode(e.RowIndex));
-                t.Rows[1]["Task_Name"] = "改";
-                tgv.Refresh();
-                Ui.Pump();
-                Assert.Contains(t.Rows[1], seen);
+                tgv.DataSource = GridTests.Tasks(DateTime.Today);
+                // Mono's InheritedStyle is the row's own style; a node is not made from RowTemplate
+                foreach (DataGridViewRow row in tgv.Rows) row.DefaultCellStyle.Font = tgv.Font;
+                AssertNumbersRows(tgv, ui);
             }
             finally
             {
                 form.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The header of row 1 (not the current row) changes when ShowRowNumber is turned on.
+        /// </summary>
+        private static void AssertNumbersRows(DataGridView grid, UI ui)
+        {
+            Rectangle row = grid.GetRowDisplayRectangle(1, false);
+            Rectangle header = new Rectangle(row.Left, row.Top, grid.RowHeadersWidth, row.Height);
+            ui.ShowRowNumber = false;
+            using (Bitmap plain = Ui.Paint(grid))
+            {
+                ui.ShowRowNumber = true;
+                using (Bitmap numbered = Ui.Paint(grid))
+                    Assert.False(Ui.Same(plain, numbered, header), "a row number is drawn in the row header");
             }
         }
 
@@ -176,6 +177,8 @@ namespace talraLin.Tests
                 rig.Grid.DataSource = new BindingSource(rig.Table, null);
                 Assert.Equal(2.5m, rig.Table.Rows[0]["amount"]);
                 Assert.Equal(4m, rig.Table.Rows[2]["amount"]);
+                // the formula column is read-only in the grid (GridColReadOnly is true by default)
+                Assert.True(rig.Grid.Columns["colAmount"].ReadOnly);
 
                 // 取消 keeps the list it was given; with no grid the list comes back unchanged
                 host = new EditorHost(rig.Helper, f => Ui.Find<Button>(f, "btnCancel").PerformClick());

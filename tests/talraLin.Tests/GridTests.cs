@@ -32,6 +32,7 @@ namespace talraLin.Tests
         {
             MutilColumnDGV grid = new MutilColumnDGV { Size = new Size(400, 200) };
             grid.RowTemplate.DefaultCellStyle.Font = grid.Font;
+            grid.ColumnDeep = 2;
             Form form = Ui.Show(grid);
             try
             {
@@ -59,22 +60,66 @@ namespace talraLin.Tests
                 Assert.Equal(new[] { "qty", "price" }, grid.ColumnTree[1].Nodes.Cast<TreeNode>().Select(n => n.Name).ToArray());
                 Assert.Equal(new[] { "name", "qty", "price" }, grid.NadirColumnList.Cast<TreeNode>().Select(n => n.Name).ToArray());
                 Assert.Equal(new List<int> { 20, 17 }, grid.EachColumnHeigt);
-
-                grid.ColumnDeep = 2;
+                // the heights, set after ColumnDeep, size the header
                 Assert.Equal(37, grid.ColumnHeadersHeight);
                 grid.IsShowAggLine = true;
                 Assert.Equal(37 + 17, grid.ColumnHeadersHeight);
-                grid.IsShowLineNum = true;
                 grid.Refresh();
                 Ui.Pump();
                 // the merged "组" header spans qty and price with the Office gradient
                 Rectangle qty = grid.GetCellDisplayRectangle(1, -1, false);
                 Rectangle price = grid.GetCellDisplayRectangle(2, -1, false);
                 Assert.True(Ui.Near(new OfficeColorTable().ColumnHeaderStartColor, Ui.ScreenPixel(grid, price.Left + 3, qty.Top + 1)));
+
+                // a level of height 8 is sized and painted as one of ColumnHeight (17)
+                grid.EachColumnHeigt = new List<int> { 17, 17 };
+                Bitmap asColumnHeight = Ui.Paint(grid);
+                grid.EachColumnHeigt = new List<int> { 8, 17 };
+                Assert.Equal(34 + 17, grid.ColumnHeadersHeight);
+                using (asColumnHeight)
+                using (Bitmap header = Ui.Paint(grid))
+                {
+                    Assert.True(Ui.Same(asColumnHeight, header, new Rectangle(0, 0, grid.Width, grid.ColumnHeadersHeight)));
+                    // the 合计 line shows each column's sum; a text column has none
+                    Assert.True(ShowsSum(header, grid, 1, "7"));
+                    Assert.False(ShowsSum(header, grid, 1, "8"));
+                    Assert.True(ShowsSum(header, grid, 2, "6.5"));
+                    Assert.True(ShowsSum(header, grid, 0, ""));
+                }
+
+                // IsShowLineNum numbers the rows in the row header
+                Rectangle row = grid.GetRowDisplayRectangle(1, false);
+                Rectangle rowHeader = new Rectangle(row.Left, row.Top, grid.RowHeadersWidth, row.Height);
+                using (Bitmap plain = Ui.Paint(grid))
+                {
+                    grid.IsShowLineNum = true;
+                    using (Bitmap numbered = Ui.Paint(grid))
+                        Assert.False(Ui.Same(plain, numbered, rowHeader));
+                }
             }
             finally
             {
                 form.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Whether the column's 合计 cell shows the text as the grid draws a sum: in black, at the
+        /// left of the strip, on the grid's background.
+        /// </summary>
+        private static bool ShowsSum(Bitmap painted, MutilColumnDGV grid, int column, string text)
+        {
+            Rectangle cell = grid.GetCellDisplayRectangle(column, -1, false);
+            Rectangle strip = new Rectangle(cell.Left, cell.Bottom - 17, cell.Width - 1, 16);
+            using (Bitmap expected = (Bitmap)painted.Clone())
+            {
+                using (Graphics g = Graphics.FromImage(expected))
+                using (SolidBrush back = new SolidBrush(grid.BackgroundColor))
+                {
+                    g.FillRectangle(back, strip);
+                    g.DrawString(text, grid.Font, Brushes.Black, strip.Left - 1, strip.Top);
+                }
+                return Ui.Same(painted, expected, strip);
             }
         }
 
@@ -119,12 +164,23 @@ namespace talraLin.Tests
             {
                 grid.DataSource = Products();
                 grid.Rows[1].ReadOnly = true;
+                grid.ClearSelection();
+                grid.Rows[2].Selected = true;
                 grid.Refresh();
                 Ui.Pump();
                 OfficeColorTable ct = new OfficeColorTable();
                 Rectangle header = grid.GetCellDisplayRectangle(0, -1, false);
                 Assert.True(Ui.Near(ct.ColumnHeaderStartColor, Ui.ScreenPixel(grid, header.Left + 5, header.Top + 1)));
                 Assert.True(Ui.Near(ct.ColumnHeaderEndColor, Ui.ScreenPixel(grid, header.Left + 5, header.Bottom - 1)));
+
+                // the selected row is filled with the current-row colour, its name in the selection colour on it
+                Rectangle name = grid.GetCellDisplayRectangle(0, 2, false);
+                Assert.True(Ui.Near(ct.ActiveCellColor, Ui.ScreenPixel(grid, name.Right - 3, name.Top + name.Height / 2)));
+                int text = 0;
+                for (int x = name.Left + 1; x < name.Right - 1; x++)
+                    for (int y = name.Top + 1; y < name.Bottom - 1; y++)
+                        if (Ui.Near(grid.DefaultCellStyle.SelectionForeColor, Ui.ScreenPixel(grid, x, y))) text++;
+                Assert.True(text > 0, "the selected row's name shows");
             }
             finally
             {
@@ -210,6 +266,11 @@ namespace talraLin.Tests
                 Assert.Equal(DataRowState.Modified, t.Rows[1].RowState);
                 t.Rows[3]["Task_Name"] = "页面";
                 Assert.Equal("页面", tgv.Rows[3].Cells["Task_Name"].Value);
+
+                // rows added to and deleted from the table follow in the tree
+                t.Rows[4].Delete();
+                t.Rows.Add("6", null, "0103", "测试", DateTime.Today, DateTime.Today);
+                Assert.Equal(new[] { "项目", "概要设计", "开发", "页面", "测试" }, Names(tgv));
             }
             finally
             {

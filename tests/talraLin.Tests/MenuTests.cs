@@ -59,29 +59,17 @@ namespace talraLin.Tests
                     Assert.ThrowsAny<ArgumentException>(() => menu.ExportXls(Path.Combine(dir, "a.xls"), rig.Grid));
                     Assert.Equal("名称\t数量\t单价\r\n" + q + "a\t1\t2.50\r\n" + q + "O'Neil\t2\t3.00\r\n" + q + "c\t4\t1.00\r\n",
                         File.ReadAllText(Path.Combine(dir, "a.xls")));
-                    CloseWaitingForm();
                     Assert.ThrowsAny<ArgumentException>(() => menu.ExportXlsSwap(Path.Combine(dir, "b.xls"), rig.Grid));
-                    Assert.Equal("名称\t" + q + "a\t" + q + "O'Neil\t" + q + "c\t" + q + "\r\n数量\t1\t2\t4\t\r\n单价\t2.50\t3.00\t1.00\t\r\n",
+                    Assert.Equal("名称\t" + q + "a\t" + q + "O'Neil\t" + q + "c\r\n数量\t1\t2\t4\r\n单价\t2.50\t3.00\t1.00\r\n",
                         File.ReadAllText(Path.Combine(dir, "b.xls")));
-                    CloseWaitingForm();
+                    // each quick export closed its waiting window before it was shown
+                    for (int i = 0; i < 40; i++) Ui.Pump();
+                    Assert.DoesNotContain(Ui.OpenForms(), f => f is WaitingForm && f.Visible);
                 }
                 finally
                 {
                     Directory.Delete(dir, true);
                 }
-            }
-        }
-
-        /// <summary>
-        /// The export's waiting window may open after the export has already closed it.
-        /// </summary>
-        private static void CloseWaitingForm()
-        {
-            for (int i = 0; i < 50; i++)
-            {
-                foreach (WaitingForm f in Ui.OpenForms().OfType<WaitingForm>())
-                    if (f.IsHandleCreated && !f.IsDisposed) f.Invoke((Action)f.Close);
-                Ui.Pump();
             }
         }
 

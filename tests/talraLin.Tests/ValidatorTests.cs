@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -62,6 +63,33 @@ namespace talraLin.Tests
                 grid.Rows[1].Cells["colQty"].Value = "3";
                 Assert.True(v.Validate());
                 Assert.Equal("", grid.Rows[1].Cells["colName"].ErrorText);
+            }
+            finally
+            {
+                form.Dispose();
+            }
+        }
+
+        [Fact]
+        public void Validator_SkipsEmptyCellsOfABoundGridInTheNumberChecks()
+        {
+            DataTable t = new DataTable();
+            t.Columns.Add("rate", typeof(decimal));
+            t.Columns.Add("stock", typeof(decimal));
+            t.Rows.Add(DBNull.Value, DBNull.Value);
+            t.Rows.Add(1m, 0m);
+            DataGridView grid = new DataGridView { Name = "grid", AllowUserToAddRows = false };
+            Validator v = new Validator();
+            v.ListValidatorInfo.Add(new ValidateInfo(ValidateTypes.MustNotEqualZero, "", "") { CtrlName = "grid|rate|rate" });
+            v.ListValidatorInfo.Add(new ValidateInfo(ValidateTypes.MustRightOrEqualZero, "", "") { CtrlName = "grid|stock|stock" });
+            Form form = Ui.Show(grid);
+            try
+            {
+                grid.DataSource = t;
+                Dictionary<string, object> ctrls = new Dictionary<string, object> { { "grid", grid } };
+                Assert.True(v.Validate(ctrls));
+                t.Rows[1]["stock"] = -1m;
+                Assert.False(v.Validate(ctrls));
             }
             finally
             {

@@ -147,8 +147,7 @@ namespace priviLia.RibbonTabStrip
         public Image CaptionBackGround
         {
             get { return _caption.BackgroundImage; }
-            set {
-            }
+            set { _caption.BackgroundImage = value; }
         }
 
 
@@ -159,7 +158,7 @@ namespace priviLia.RibbonTabStrip
         public Image CaptionImage
         {
             get { return _caption.CaptionImage; }
-            set { }
+            set { _caption.CaptionImage = value; }
         }
 
         /// <summary>
