@@ -55,16 +55,21 @@ namespace talraLin.Tests
 
                     // Excel's stand-in saves the sheet; then Marshal.ReleaseComObject refuses it, as it
                     // is no COM object. Text cells get an apostrophe (Mono's bound cells have no text type).
+                    // Each quick export closes its waiting window before it is shown.
                     string q = rig.Grid[0, 0].ValueType == typeof(string) ? "'" : "";
+                    Action noWaitingWindow = () =>
+                    {
+                        for (int i = 0; i < 40; i++) Ui.Pump();
+                        Assert.DoesNotContain(Ui.OpenForms(), f => f is WaitingForm && f.Visible);
+                    };
                     Assert.ThrowsAny<ArgumentException>(() => menu.ExportXls(Path.Combine(dir, "a.xls"), rig.Grid));
                     Assert.Equal("名称\t数量\t单价\r\n" + q + "a\t1\t2.50\r\n" + q + "O'Neil\t2\t3.00\r\n" + q + "c\t4\t1.00\r\n",
                         File.ReadAllText(Path.Combine(dir, "a.xls")));
+                    noWaitingWindow();
                     Assert.ThrowsAny<ArgumentException>(() => menu.ExportXlsSwap(Path.Combine(dir, "b.xls"), rig.Grid));
                     Assert.Equal("名称\t" + q + "a\t" + q + "O'Neil\t" + q + "c\r\n数量\t1\t2\t4\r\n单价\t2.50\t3.00\t1.00\r\n",
                         File.ReadAllText(Path.Combine(dir, "b.xls")));
-                    // each quick export closed its waiting window before it was shown
-                    for (int i = 0; i < 40; i++) Ui.Pump();
-                    Assert.DoesNotContain(Ui.OpenForms(), f => f is WaitingForm && f.Visible);
+                    noWaitingWindow();
                 }
                 finally
                 {
