@@ -97,6 +97,7 @@ namespace talraLin
 
                 if (!waitMess.IsDisposed)
                 {
+                    waitMess.Shown += new EventHandler(waitMess_Shown);
                     if (ctrl != null)
                     {
                         waitMess.StartPosition = FormStartPosition.Manual;
@@ -128,7 +129,6 @@ namespace talraLin
 
                         // ShowDialog blocks this thread until the window closes, so the handlers
                         // below are attached only after it has closed.
-                        waitMess.Shown += new EventHandler(waitMess_Shown);
                         if (!waitMess.Visible)
                             waitMess.ShowDialog();
 
@@ -144,7 +144,6 @@ namespace talraLin
                     else
                     {
                         waitMess.StartPosition = FormStartPosition.CenterScreen;
-                        waitMess.Shown += new EventHandler(waitMess_Shown);
                         if (!waitMess.Visible)
                             waitMess.ShowDialog();
                     }

@@ -21,7 +21,7 @@ namespace talraLin.Tests
             t.Columns.Add("qty", typeof(int));
             t.Columns.Add("price", typeof(decimal));
             t.Rows.Add("a", 1, 2.5m);
-            t.Rows.Add("b", 2, 3m);
+            t.Rows.Add("O'Neil", 2, 3m);
             t.Rows.Add("c", 4, 1m);
             t.AcceptChanges();
             return t;

@@ -20,7 +20,7 @@ namespace talraLin.Tests
     /// </summary>
     class Rig : IDisposable
     {
-        public readonly DataTable Table = new DataTable("products");
+        public readonly DataTable Table = GridTests.Products();
         public readonly BindingSource Source;
         public readonly DataGridView Grid = new DataGridView { Name = "grid", AutoGenerateColumns = false, Location = new Point(0, 0), Size = new Size(500, 200) };
         public readonly DataGridView Sum = new DataGridView { Name = "sum", Height = 45 };
@@ -29,13 +29,6 @@ namespace talraLin.Tests
 
         public Rig(Action<DataGridViewExHelper> setup = null)
         {
-            Table.Columns.Add("name", typeof(string));
-            Table.Columns.Add("qty", typeof(int));
-            Table.Columns.Add("price", typeof(decimal));
-            Table.Rows.Add("a", 1, 2.5m);
-            Table.Rows.Add("O'Neil", 2, 3m);
-            Table.Rows.Add("c", 4, 1m);
-            Table.AcceptChanges();
             Source = new BindingSource(Table, null);
             Column("colName", "name", "名称", "", typeof(string));
             Column("colQty", "qty", "数量", "", typeof(int));
