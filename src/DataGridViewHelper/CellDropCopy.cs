@@ -217,6 +217,10 @@ namespace DataGridViewHelper
             try
             {
                 int oldSelectCount = dgv.GetCellCount(DataGridViewElementStates.Selected);
+                // The cells selected at the start; the collection itself changes while cells are
+                // selected and deselected below.
+                DataGridViewCell[] oldSelected = new DataGridViewCell[oldSelectCount];
+                dgv.SelectedCells.CopyTo(oldSelected, 0);
                 // Mouse coordinates arrive relative to the handle, so they are mapped through
                 // screen space into grid client coordinates before hit-testing.
                 int screeX = dgv.PointToClient(_pictureBox.PointToScreen(new Point(e.X, e.Y))).X;
@@ -257,16 +261,13 @@ namespace DataGridViewHelper
                             // moved back up; the current cell is always kept.
                             if (oldSelectCount > 0)
                             {
-                                // oldSelectCount was taken before new cells were selected, so
-                                // SelectedCells indexes here may refer to different cells than at
-                                // the start.
                                 for (int j = 0; j < oldSelectCount; j++)
                                 {
-                                    if (dgv.SelectedCells[j].RowIndex == dgv.CurrentCell.RowIndex
-                                        && dgv.SelectedCells[j].ColumnIndex == dgv.CurrentCell.ColumnIndex)
+                                    if (oldSelected[j].RowIndex == dgv.CurrentCell.RowIndex
+                                        && oldSelected[j].ColumnIndex == dgv.CurrentCell.ColumnIndex)
                                         continue;
-                                    if (dgv.SelectedCells[j].RowIndex > targetRow)
-                                        dgv.SelectedCells[j].Selected = false;
+                                    if (oldSelected[j].RowIndex > targetRow)
+                                        oldSelected[j].Selected = false;
                                 }
                             }
                         }
@@ -287,11 +288,11 @@ namespace DataGridViewHelper
                             {
                                 for (int j = 0; j < oldSelectCount; j++)
                                 {
-                                    if (dgv.SelectedCells[j].RowIndex == dgv.CurrentCell.RowIndex
-                                        && dgv.SelectedCells[j].ColumnIndex == dgv.CurrentCell.ColumnIndex)
+                                    if (oldSelected[j].RowIndex == dgv.CurrentCell.RowIndex
+                                        && oldSelected[j].ColumnIndex == dgv.CurrentCell.ColumnIndex)
                                         continue;
-                                    if (dgv.SelectedCells[j].RowIndex < targetRow)
-                                        dgv.SelectedCells[j].Selected = false;
+                                    if (oldSelected[j].RowIndex < targetRow)
+                                        oldSelected[j].Selected = false;
                                 }
                             }
                         }
@@ -305,12 +306,12 @@ namespace DataGridViewHelper
                     {
                         for (int i = 0; i < oldSelectCount; i++)
                         {
-                            if (dgv.SelectedCells[i].RowIndex == dgv.CurrentCell.RowIndex
-                                && dgv.SelectedCells[i].ColumnIndex == dgv.CurrentCell.ColumnIndex)
+                            if (oldSelected[i].RowIndex == dgv.CurrentCell.RowIndex
+                                && oldSelected[i].ColumnIndex == dgv.CurrentCell.ColumnIndex)
                                 continue;
-                            if (dgv.SelectedCells[i].RowIndex == targetRow)
+                            if (oldSelected[i].RowIndex == targetRow)
                                 continue;
-                            dgv.SelectedCells[i].Selected = false;
+                            oldSelected[i].Selected = false;
 
                         }
                     }
@@ -743,8 +744,9 @@ namespace DataGridViewHelper
                     foreach (ColRelation item1 in crInst.OtherRelationCol)
                     {
                         // Previous picks are re-checked by bound field, ignoring case; a null
-                        // ColDataName on either side throws.
-                        if (ite.ColDataName.ToLower() == item1.ColDataName.ToLower())
+                        // ColDataName on either side throws. Unbound columns all have an empty
+                        // bound field, so they are matched by name.
+                        if (ite.ColDataName == "" ? ite.ColName == item1.ColName : ite.ColDataName.ToLower() == item1.ColDataName.ToLower())
                         {
                             clb.SetItemChecked(i, true);
                         }

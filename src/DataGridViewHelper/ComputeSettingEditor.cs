@@ -27,18 +27,23 @@ namespace DataGridViewHelper
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
             DataGridViewExHelper dgvEx = context.Instance as DataGridViewExHelper;
-            ComputeColumnSetForm form = new ComputeColumnSetForm(value as List<ComputeSetInfo>, dgvEx.DataGridView);
-
-            // When the grid is unset or has no columns, the value comes back unchanged and no
-            // dialog is shown.
-            if (dgvEx.DataGridView == null || dgvEx.DataGridView.Columns.Count <= 0)
+            // Any other instance, such as several selected components, keeps the value.
+            if (dgvEx == null)
                 return value;
+            // The dialog is released on every path.
+            using (ComputeColumnSetForm form = new ComputeColumnSetForm(value as List<ComputeSetInfo>, dgvEx.DataGridView))
+            {
+                // When the grid is unset or has no columns, the value comes back unchanged and no
+                // dialog is shown.
+                if (dgvEx.DataGridView == null || dgvEx.DataGridView.Columns.Count <= 0)
+                    return value;
 
-            IWindowsFormsEditorService service =
-                (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
-            service.ShowDialog(form);
-            // Return the value from the property form
-            return form.ListCSI;
+                IWindowsFormsEditorService service =
+                    (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));
+                service.ShowDialog(form);
+                // Return the value from the property form
+                return form.ListCSI;
+            }
         }
     }
 }

@@ -261,6 +261,12 @@ namespace DataGridViewHelper
             get { return _dataGridView; }
             set
             {
+                // The previous grid's popup handlers are removed before the new grid is wired.
+                if (_isInitFinished && _dataGridView != null && !this.DesignMode)
+                {
+                    _dataGridView.MouseMove -= new MouseEventHandler(_dataGridView_MouseMove);
+                    _dataGridView.MouseUp -= new MouseEventHandler(_dataGridView_MouseUp);
+                }
                 _dataGridView = value;
                 // Before EndInit only the reference is stored. EndInit performs the wiring.
                 if (_isInitFinished)
@@ -286,6 +292,9 @@ namespace DataGridViewHelper
                         {
                             _canSelectColumns = null;
                         }
+                        // The column selector follows the new grid and its list, as in EndInit.
+                        dgcs.DataGridView = _dataGridView;
+                        dgcs.CanSelectColumns = _canSelectColumns;
                     }
                     else
                         _canSelectColumns = null;
@@ -295,8 +304,6 @@ namespace DataGridViewHelper
                     if (this.DesignMode) return;
                     if (_dataGridView != null)
                     {
-                        // Each assignment adds another MouseMove and MouseUp handler to the new
-                        // grid. Handlers on a previous grid are not removed.
                         _dataGridView.MouseMove += new MouseEventHandler(_dataGridView_MouseMove);
                         _dataGridView.MouseUp += new MouseEventHandler(_dataGridView_MouseUp);
                     }
@@ -857,22 +864,24 @@ namespace DataGridViewHelper
         }
 
         /// <summary>
-        /// Resolves the table behind the data source. A DataSet yields its first table, and a
-        /// BindingSource is unwrapped recursively. Any other source, or null, gives null.
+        /// Resolves the table behind the data source. A DataSet yields the table the grid's
+        /// DataMember names, or its first table, and a BindingSource is resolved through the list
+        /// it shows. Any other source, or null, gives null.
         /// </summary>
         private DataTable GetDataTableFromDataSource(object datasource)
         {
             DataTable dt;
             if (datasource is DataSet)
             {
-                dt = (datasource as DataSet).Tables[0];
+                DataSet ds = datasource as DataSet;
+                dt = ds.Tables.Contains(_dataGridView.DataMember) ? ds.Tables[_dataGridView.DataMember] : ds.Tables[0];
             }
             else if (datasource is DataTable)
                 dt = datasource as DataTable;
             else if (datasource is DataView)
                 dt = (datasource as DataView).Table;
             else if (datasource is BindingSource)
-                dt = GetDataTableFromDataSource((datasource as BindingSource).DataSource);
+                dt = GetDataTableFromDataSource((datasource as BindingSource).List);
             else
                 dt = null;
             return dt;

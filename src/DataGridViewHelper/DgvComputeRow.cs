@@ -430,10 +430,13 @@ namespace DataGridViewHelper
             _dataGridViewCompute.Scroll -= new ScrollEventHandler(_dataGridViewCompute_Scroll);
             _dataGridViewCompute.RowPostPaint -= new DataGridViewRowPostPaintEventHandler(_dataGridViewCompute_RowPostPaint);
             _dataGridViewDetail.ColumnWidthChanged -= new DataGridViewColumnEventHandler(_dataGridViewDetail_ColumnWidthChanged);
+            _dataGridViewDetail.Scroll -= new ScrollEventHandler(_dataGridViewDetail_Scroll);
             _dataGridViewDetail.ColumnDisplayIndexChanged -= new DataGridViewColumnEventHandler(_dataGridViewDetail_ColumnDisplayIndexChanged);
             _dataGridViewDetail.SizeChanged -= new EventHandler(_dataGridViewDetail_SizeChanged);
             _dataGridViewDetail.LocationChanged -= new EventHandler(_dataGridViewDetail_LocationChanged);
             _dataGridViewDetail.RowHeadersWidthChanged -= new EventHandler(_dataGridViewDetail_RowHeadersWidthChanged);
+            _dataGridViewDetail.DataSourceChanged -= new EventHandler(_dataGridViewDetail_DataSourceChanged);
+            _dataGridViewDetail.DataBindingComplete -= new DataGridViewBindingCompleteEventHandler(_dataGridViewDetail_DataBindingComplete);
 
             // Table events are unhooked only when a table was found.
             if (_DataSource == null) return;
@@ -461,7 +464,8 @@ namespace DataGridViewHelper
             StringFormat stringFormat = new StringFormat();
             stringFormat.Trimming = StringTrimming.EllipsisCharacter;
             // Draws 10 pixels right of the row's left edge and 4 pixels below its top edge.
-            e.Graphics.DrawString(computeRowName, e.InheritedRowStyle.Font, new SolidBrush(Color.Black), e.RowBounds.Location.X + 10, e.RowBounds.Location.Y + 4, stringFormat);
+            e.Graphics.DrawString(computeRowName, e.InheritedRowStyle.Font, Brushes.Black, e.RowBounds.Location.X + 10, e.RowBounds.Location.Y + 4, stringFormat);
+            stringFormat.Dispose();
         }
 
         void _dataGridViewDetail_SizeChanged(object sender, EventArgs e)

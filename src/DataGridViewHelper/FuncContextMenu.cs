@@ -194,6 +194,13 @@ namespace DataGridViewHelper
         {
             // In design mode no menus or handlers are created.
             if (_designMode) return;
+            // The previous menu is released; its items are taken off first, as they go on the new
+            // one.
+            if (_cms != null)
+            {
+                _cms.Items.Clear();
+                _cms.Dispose();
+            }
             _cms = new ContextMenuStrip();
 
             tsb_copy.Click += new EventHandler(Copy);
@@ -326,6 +333,9 @@ namespace DataGridViewHelper
             _dataGridView.DataError -= new DataGridViewDataErrorEventHandler(_dataGridView_DataError);
             _dataGridView.CellToolTipTextNeeded -= new DataGridViewCellToolTipTextNeededEventHandler(_dataGridView_CellToolTipTextNeeded);
             _dataGridView.DataBindingComplete -= new DataGridViewBindingCompleteEventHandler(_dataGridView_DataBindingComplete);
+            _dataGridView.CellMouseDown -= new DataGridViewCellMouseEventHandler(_dataGridView_CellMouseDown);
+            // The filter manager belongs to this grid; Init makes a new one for the next grid.
+            _dgvFilterManager = null;
         }
 
         #region 事件
@@ -499,6 +509,10 @@ namespace DataGridViewHelper
             if (!_allowMulColumnSort) return;
             _dicColumnSorted.Remove(_dataGridView.Columns[e.ColumnIndex].Name);
             SortCols.Remove(_dataGridView.Columns[e.ColumnIndex].Name);
+            // The rest of the sort is applied again and the header loses its arrow, as in
+            // CancelOneColumnSort.
+            _dataGridView.InvalidateColumn(e.ColumnIndex);
+            SortGridView();
         }
         public void SortColumn(int colIndex)
         {
@@ -1299,7 +1313,12 @@ namespace DataGridViewHelper
                                 }
                                 _dataGridView.CommitEdit(DataGridViewDataErrorContexts.Commit);
                             }
-                            catch { }
+                            // A value whose assignment throws is reported as a data error, so
+                            // the paste stops there too.
+                            catch (Exception ex)
+                            {
+                                _dataGridView_DataError(_dataGridView, new DataGridViewDataErrorEventArgs(ex, dgvRow.Cells[ColName].ColumnIndex, rowIndex, DataGridViewDataErrorContexts.Commit));
+                            }
 
                             // hasPasteError is set by the DataError handler while InPasting is
                             // true. Returning here stops the paste at the first rejected value.

@@ -44,8 +44,8 @@ namespace DataGridViewHelper
             get { return _dataGridView; }
             set
             {
-                // Detaching from the old grid first avoids double row painting. Only the
-                // RowPostPaint handler is removed; the column-change handlers stay attached.
+                // Detaching from the old grid first avoids double row painting and saving the
+                // layout from a grid that is no longer bound.
                 if (_dataGridView != null)
                 {
                     Dispose();
@@ -165,6 +165,9 @@ namespace DataGridViewHelper
         {
             if (_dataGridView == null) return;
             _dataGridView.RowPostPaint -= _dataGridView_RowPostPaint;
+            _dataGridView.ColumnDisplayIndexChanged -= this._dataGridView_ColumnChanged;
+            _dataGridView.ColumnWidthChanged -= new DataGridViewColumnEventHandler(_dataGridView_ColumnChanged);
+            _dataGridView.ColumnStateChanged -= new DataGridViewColumnStateChangedEventHandler(_dataGridView_ColumnStateChanged);
         }
         private void Displse()
         {
@@ -235,6 +238,7 @@ namespace DataGridViewHelper
                     {
                         if (oBrush != null)
                             ((IDisposable)oBrush).Dispose();
+                        strFormat.Dispose();
                     }
                 }
             }

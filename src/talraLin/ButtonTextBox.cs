@@ -185,7 +185,7 @@ namespace talraLin
 		/// <summary>
 		/// The string that should be displayed and parsed for Null values.
 		/// </summary>
-		[System.ComponentModel.DefaultValue("无")]
+		[System.ComponentModel.DefaultValue("")]
 		[System.ComponentModel.Category("格式")]
 		[System.ComponentModel.Description("值为Null要显示的值")]
 		public string NullText {
@@ -314,9 +314,11 @@ namespace talraLin
 				else
 					throw new Exception();
 			}
+			// Text that cannot be converted is not stored: the exception reaches the binding,
+			// which keeps the stored value.
 			catch(Exception)
 			{
-				return System.Convert.DBNull;
+				throw;
 			}
 		}		
 		#endregion	

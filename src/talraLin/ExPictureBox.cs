@@ -278,8 +278,9 @@ namespace talraLin
                         return;
                 }
 				// Source rectangle origin is the negated offset. For example, an offset of -120
-				// shows the image from pixel 120 onward.
-				pe.Graphics.DrawImage(Image, pe.ClipRectangle, new Rectangle(-M_int_mx, -M_int_my, this.Width, this.Height), GraphicsUnit.Pixel);
+				// shows the image from pixel 120 onward. Only the clip rectangle is drawn, from the
+				// same part of the panned image, so a partial repaint keeps the scale.
+				pe.Graphics.DrawImage(Image, pe.ClipRectangle, new Rectangle(pe.ClipRectangle.X - M_int_mx, pe.ClipRectangle.Y - M_int_my, pe.ClipRectangle.Width, pe.ClipRectangle.Height), GraphicsUnit.Pixel);
 			}
 		}
 
@@ -356,41 +357,54 @@ namespace talraLin
         {
             if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                // With no limits set, the file is loaded directly and ImageLocation is not
-                // changed.
-                if (_maxheight == 0 && _maxwidth == 0 && _maxSize == 0)
+                // A file that is not a readable image is reported, and the current image and
+                // binding are left unchanged.
+                try
                 {
-                    this.Image = new Bitmap(openFileDialog.FileName);
-                    if (this.DataBindings["Image"] != null)
-                        this.DataBindings["Image"].WriteValue();
+                    // With no limits set, the file is loaded directly and ImageLocation is not
+                    // changed.
+                    if (_maxheight == 0 && _maxwidth == 0 && _maxSize == 0)
+                    {
+                        this.Image = new Bitmap(openFileDialog.FileName);
+                        if (this.DataBindings["Image"] != null)
+                            this.DataBindings["Image"].WriteValue();
+                    }
+                    else
+                    {
+                        Bitmap pic = new Bitmap(openFileDialog.FileName);
+                        FileInfo file = new FileInfo(openFileDialog.FileName);
+                        // The checks run in order height, width, size, and only the first failure is
+                        // reported. On failure the loaded bitmap is released and the current image
+                        // and binding are left unchanged.
+                        if (_maxheight != 0 && pic.Height > _maxheight)
+                        {
+                            MessageBox.Show("所选图片超出了高度限制（" + _maxheight + "），请重新选择。", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            pic.Dispose();
+                            return;
+                        }
+                        if (_maxwidth != 0 && pic.Width > _maxwidth)
+                        {
+                            MessageBox.Show("所选图片超出了宽度限制（" + _maxwidth + "），请重新选择。", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            pic.Dispose();
+                            return;
+                        }
+                        if (_maxSize != 0 && file.Length > _maxSize * 1024)
+                        {
+                            MessageBox.Show("所选图片超出了大小限制（" + _maxSize + "KB），请重新选择。", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            pic.Dispose();
+                            return;
+                        }
+                        this.Image = pic;
+                        // ImageLocation is set only on the limited path.
+                        this.ImageLocation = openFileDialog.FileName;
+                        if (this.DataBindings["Image"] != null)
+                            this.DataBindings["Image"].WriteValue();
+                        file = null;
+                    }
                 }
-                else
+                catch (Exception)
                 {
-                    Bitmap pic = new Bitmap(openFileDialog.FileName);
-                    FileInfo file = new FileInfo(openFileDialog.FileName);
-                    // The checks run in order height, width, size, and only the first failure is
-                    // reported. On failure the current image and binding are left unchanged.
-                    if (_maxheight != 0 && pic.Height > _maxheight)
-                    {
-                        MessageBox.Show("所选图片超出了高度限制（" + _maxheight + "），请重新选择。", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        return;
-                    }
-                    if (_maxwidth != 0 && pic.Width > _maxwidth)
-                    {
-                        MessageBox.Show("所选图片超出了宽度限制（" + _maxwidth + "），请重新选择。", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        return;
-                    }
-                    if (_maxSize != 0 && file.Length > _maxSize * 1024)
-                    {
-                        MessageBox.Show("所选图片超出了大小限制（" + _maxSize + "KB），请重新选择。", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        return;
-                    }
-                    this.Image = pic;
-                    // ImageLocation is set only on the limited path.
-                    this.ImageLocation = openFileDialog.FileName;
-                    if (this.DataBindings["Image"] != null)
-                        this.DataBindings["Image"].WriteValue();
-                    file = null;
+                    MessageBox.Show("所选文件不是有效的图片，请重新选择。", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
             }
         }
@@ -401,41 +415,54 @@ namespace talraLin
         public bool Open()
         {
             // This mirrors openMenu_Click but returns true when an image is applied and false on
-            // cancel or a failed limit.
+            // cancel, a failed limit or a file that is not a readable image.
             if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                if (_maxheight == 0 && _maxwidth == 0 && _maxSize == 0)
+                // A file that is not a readable image is reported, and the current image and
+                // binding are left unchanged.
+                try
                 {
-                    this.Image = new Bitmap(openFileDialog.FileName);
-                    if (this.DataBindings["Image"] != null)
-                        this.DataBindings["Image"].WriteValue();
+                    if (_maxheight == 0 && _maxwidth == 0 && _maxSize == 0)
+                    {
+                        this.Image = new Bitmap(openFileDialog.FileName);
+                        if (this.DataBindings["Image"] != null)
+                            this.DataBindings["Image"].WriteValue();
+                    }
+                    else
+                    {
+                        Bitmap pic = new Bitmap(openFileDialog.FileName);
+                        FileInfo file = new FileInfo(openFileDialog.FileName);
+                        if (_maxheight != 0 && pic.Height > _maxheight)
+                        {
+                            MessageBox.Show("所选图片超出了高度限制（" + _maxheight + "），请重新选择。", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            pic.Dispose();
+                            return false;
+                        }
+                        if (_maxwidth != 0 && pic.Width > _maxwidth)
+                        {
+                            MessageBox.Show("所选图片超出了宽度限制（" + _maxwidth + "），请重新选择。", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            pic.Dispose();
+                            return false;
+                        }
+                        if (_maxSize != 0 && file.Length > _maxSize * 1024)
+                        {
+                            MessageBox.Show("所选图片超出了大小限制（" + _maxSize + "KB），请重新选择。", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            pic.Dispose();
+                            return false;
+                        }
+                        this.Image = pic;
+                        this.ImageLocation = openFileDialog.FileName;
+                        if (this.DataBindings["Image"] != null)
+                            this.DataBindings["Image"].WriteValue();
+                        file = null;
+                    }
+                    return true;
                 }
-                else
+                catch (Exception)
                 {
-                    Bitmap pic = new Bitmap(openFileDialog.FileName);
-                    FileInfo file = new FileInfo(openFileDialog.FileName);
-                    if (_maxheight != 0 && pic.Height > _maxheight)
-                    {
-                        MessageBox.Show("所选图片超出了高度限制（" + _maxheight + "），请重新选择。", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        return false;
-                    }
-                    if (_maxwidth != 0 && pic.Width > _maxwidth)
-                    {
-                        MessageBox.Show("所选图片超出了宽度限制（" + _maxwidth + "），请重新选择。", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        return false;
-                    }
-                    if (_maxSize != 0 && file.Length > _maxSize * 1024)
-                    {
-                        MessageBox.Show("所选图片超出了大小限制（" + _maxSize + "KB），请重新选择。", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        return false;
-                    }
-                    this.Image = pic;
-                    this.ImageLocation = openFileDialog.FileName;
-                    if (this.DataBindings["Image"] != null)
-                        this.DataBindings["Image"].WriteValue();
-                    file = null;
+                    MessageBox.Show("所选文件不是有效的图片，请重新选择。", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    return false;
                 }
-                return true;
             }
             else
                 return false;
@@ -466,16 +493,19 @@ namespace talraLin
                         if (_maxheight != 0 && pic.Height > _maxheight)
                         {
                             MessageBox.Show("所选图片超出了高度限制（" + _maxheight + "），请重新选择。", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            pic.Dispose();
                             return false;
                         }
                         if (_maxwidth != 0 && pic.Width > _maxwidth)
                         {
                             MessageBox.Show("所选图片超出了宽度限制（" + _maxwidth + "），请重新选择。", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            pic.Dispose();
                             return false;
                         }
                         if (_maxSize != 0 && file.Length > _maxSize * 1024)
                         {
                             MessageBox.Show("所选图片超出了大小限制（" + _maxSize + "KB），请重新选择。", "系统提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            pic.Dispose();
                             return false;
                         }
                         this.Image = pic;
@@ -528,31 +558,35 @@ namespace talraLin
             Bitmap bitmap = new Bitmap(Image.Width, Image.Height);
             Graphics gb = Graphics.FromImage(bitmap);
             gb.DrawImage(Image, 0, 0);
-            Image img = bitmap;
-            if (img == null)
-                return false;
-            // The format comes only from the extension, matched without regard to case. Any other
-            // extension returns false and nothing is written.
-            switch (type.ToLower())
+            gb.Dispose();
+            // The temporary bitmap is released once it is saved.
+            using (Image img = bitmap)
             {
-                case ".bmp":
-                    img.Save(fileName, ImageFormat.Bmp);
-                    return true;
-                case ".jpg":
-                case ".jpeg":
-                    img.Save(fileName, ImageFormat.Jpeg);
-                    return true;
-                case ".png":
-                    img.Save(fileName, ImageFormat.Png);
-                    return true;
-                case ".gif":
-                    img.Save(fileName, ImageFormat.Gif);
-                    return true;
-                case ".wmf":
-                    img.Save(fileName, ImageFormat.Wmf);
-                    return true;
-                default:
+                if (img == null)
                     return false;
+                // The format comes only from the extension, matched without regard to case. Any
+                // other extension returns false and nothing is written.
+                switch (type.ToLower())
+                {
+                    case ".bmp":
+                        img.Save(fileName, ImageFormat.Bmp);
+                        return true;
+                    case ".jpg":
+                    case ".jpeg":
+                        img.Save(fileName, ImageFormat.Jpeg);
+                        return true;
+                    case ".png":
+                        img.Save(fileName, ImageFormat.Png);
+                        return true;
+                    case ".gif":
+                        img.Save(fileName, ImageFormat.Gif);
+                        return true;
+                    case ".wmf":
+                        img.Save(fileName, ImageFormat.Wmf);
+                        return true;
+                    default:
+                        return false;
+                }
             }
         }
         #endregion

@@ -438,7 +438,8 @@ namespace talraLin
                     return;
 
                 DataRow dr = _tgv.GetDataRowForNode(hti.RowIndex);
-                if (dr[_startDateFieldName]==DBNull.Value || dr[_endDateFieldName] == DBNull.Value)
+                // A row with no data row has no bar, as in the drawing loop.
+                if (dr == null || dr[_startDateFieldName]==DBNull.Value || dr[_endDateFieldName] == DBNull.Value)
                 {
                     this.Cursor = Cursors.Default;
                     return;
@@ -815,15 +816,17 @@ namespace talraLin
                         if (dttemp.DayOfWeek == DayOfWeek.Sunday || dttemp.DayOfWeek == DayOfWeek.Saturday)//如果是周六日,应突出
                         {
                             Rectangle rcwk = new Rectangle(x, rcClient.Top + _headerRowHigh +1, _iTimeCellWidth, _headerRowHigh-1);
-                            Brush bk = new SolidBrush(Color.FromArgb(244, 248, 200));
-                            g.FillRectangle(bk, rcwk);
+                            using (Brush bk = new SolidBrush(Color.FromArgb(244, 248, 200)))
+                                g.FillRectangle(bk, rcwk);
                         }
                     }
                     if (dttemp.DayOfWeek == DayOfWeek.Sunday && _iTimeCellWidth > 6)
                     {
-                        Pen pp = new Pen(Color.FromArgb(220, 220, 220));
-                        pp.DashStyle = DashStyle.DashDot;
-                        g.DrawLine(pp, x, rcClient.Top + _headerRowHigh * 2, x, 1000);
+                        using (Pen pp = new Pen(Color.FromArgb(220, 220, 220)))
+                        {
+                            pp.DashStyle = DashStyle.DashDot;
+                            g.DrawLine(pp, x, rcClient.Top + _headerRowHigh * 2, x, 1000);
+                        }
                     }
 
                     g.DrawLine(TlLine, x, rcClient.Top + _headerRowHigh * 1.618f, x, rcClient.Top + _headerRowHigh * 2);
@@ -845,6 +848,7 @@ namespace talraLin
             Rectangle nowbRc = GetBarLocaltion(dt_Now, dt_Now);//计算出工期条的矩形显示区域
             g.DrawLine(TlLine, nowbRc.X, rcClient.Top + _headerRowHigh * 2, nowbRc.X, rcClient.Height);
             TlLine.Dispose();
+            TlFont.Dispose();
         }
 #endregion 时标尺生成功能
 
@@ -982,7 +986,8 @@ namespace talraLin
 								rcNodeActArea.Height = _ganttBarHeight;
 								YellowTask.Add(rcNodeActArea);
 								
-								if (dr1[_taskPctFieldName] != DBNull.Value)
+								// With no percent field set, no progress is drawn.
+								if (!string.IsNullOrEmpty(_taskPctFieldName) && dr1[_taskPctFieldName] != DBNull.Value)
 								{
 									decimal pctdcm = decimal.Zero;
 									decimal.TryParse(dr1[_taskPctFieldName].ToString(), out pctdcm);
@@ -1006,7 +1011,8 @@ namespace talraLin
 						}
 						if (string.Format("{0}", dr1[_taskStateFieldName]) == "已完成")
 						{
-							if (dr1[_actStartDateFieldName] != DBNull.Value)
+							// The actual bar needs both actual dates.
+							if (dr1[_actStartDateFieldName] != DBNull.Value && dr1[_actEndDateFieldName] != DBNull.Value)
 							{
 								Rectangle rcNodeActArea = GetBarLocaltion((DateTime)dr1[_actStartDateFieldName], (DateTime)dr1[_actEndDateFieldName]);
 								rcNodeActArea.Y = rcNodeArea.Y + _ganttBarHeight + 2;
@@ -1170,7 +1176,7 @@ namespace talraLin
 			}
 			else{
 				g.DrawLines(Pens.Blue,allPnts.ToArray());
-				g.FillPolygon(new SolidBrush(Color.Blue),arrowPnts);
+				g.FillPolygon(Brushes.Blue,arrowPnts);
 			}
 		}
         private void DrawTaskRelationLine(Graphics g, Rectangle rcBarS, Rectangle rcBarE, string RelationType)

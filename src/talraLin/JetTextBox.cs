@@ -418,14 +418,14 @@ namespace talraLin
         protected override void OnLeave(System.EventArgs e)
         {
             // On leaving, invalid text (a lone "-" included) is cleared and any zero value, such
-            // as "-0" or "0.00", becomes "0". Double.Parse accepts any text that passed IsValid
-            // here.
+            // as "-0" or "0.00", becomes "0". Double.Parse with NumberStyles.Any accepts any text
+            // that passed IsValid here, a trailing sign ("5-") included.
             if (this.m_inpType != EditType.Text && this.Text != "")
             {
                 string val = this.Text;
                 if (!this.IsValid(val, false))
                     this.Text = "";
-                else if (Double.Parse(val) == 0)
+                else if (Double.Parse(val, System.Globalization.NumberStyles.Any) == 0)
                     this.Text = "0";
             }
 

@@ -131,13 +131,14 @@ namespace talraLin
         internal TreeNodeCollection GetDefaulSetting()
         {
             // A default flat tree, one node per column named by DataPropertyName, is built only
-            // when no tree exists yet.
+            // when no tree exists yet. Unbound columns all have an empty name, so each gets its
+            // own node.
             if (_treeNode.Nodes.Count == 0)
             {
                 TreeNode tn;
                 foreach (DataGridViewColumn col in this.Columns)
                 {
-                     tn = GetNode(_treeNode.Nodes, col.DataPropertyName);
+                     tn = col.DataPropertyName == "" ? null : GetNode(_treeNode.Nodes, col.DataPropertyName);
                      if (tn == null)
                      {
                          tn = new TreeNode();
@@ -368,9 +369,10 @@ namespace talraLin
             {
                 // The vertical offset of this node is the sum of the heights of all levels above
                 // it. A node at level 2 with heights {20, 30} starts 50 pixels below the cell top.
-                for (int i = 0; i <= node.Level - 1 && i<_eachColumnHeigt.Count; i++)
+                // Levels beyond the list take ColumnHeight, as in ColumnDeep.
+                for (int i = 0; i <= node.Level - 1; i++)
                 {
-                    if (_eachColumnHeigt[i] <= 8)
+                    if (i >= _eachColumnHeigt.Count || _eachColumnHeigt[i] <= 8)
                     {
                         start += _columnHeight;
                     }
@@ -382,7 +384,7 @@ namespace talraLin
             {
                 start = node.Level * _columnHeight;
             }
-            if (_eachColumnHeigt != null && level-1 <= _eachColumnHeigt.Count -1)
+            if (_eachColumnHeigt != null && node.Level <= _eachColumnHeigt.Count -1)
             {
                 if (_eachColumnHeigt[node.Level] <= 8)
                 {
@@ -470,7 +472,8 @@ namespace talraLin
             else
             {
                 int _height = 0;
-                // With per-level heights, only the listed levels from start onward are summed.
+                // With per-level heights, the listed levels from start onward are summed, and the
+                // levels beyond the list take ColumnHeight, as in ColumnDeep.
                 for (int i = start; i < _eachColumnHeigt.Count; i++)
                 {
                     if (_eachColumnHeigt[i] <= 8)
@@ -478,6 +481,8 @@ namespace talraLin
                     else
                         _height += _eachColumnHeigt[i];
                 }
+                if (_columnDeep - Math.Max(start, _eachColumnHeigt.Count) > 0)
+                    _height += (_columnDeep - Math.Max(start, _eachColumnHeigt.Count)) * _columnHeight;
                 return _height;
             }
 
@@ -606,13 +611,17 @@ namespace talraLin
             else
             {
                 e.Graphics.DrawRectangle(drawPen, e.CellBounds.Left, e.CellBounds.Top, e.CellBounds.Width - 1, e.CellBounds.Height - 1 - _columnHeight);
-                // Depth 2 and ColumnHeight 17 put the label 34 pixels below the corner cell's top.
-                rf = new Rectangle(e.CellBounds.Left, e.CellBounds.Top + _columnDeep * _columnHeight, e.CellBounds.Width - 1, _columnHeight - 1);
+                // The label takes the bottom ColumnHeight pixels, beside the totals of each column.
+                rf = new Rectangle(e.CellBounds.Left, e.CellBounds.Bottom - _columnHeight, e.CellBounds.Width - 1, _columnHeight - 1);
             }
             e.Graphics.DrawLine(drawPen, rf.Left, rf.Bottom, rf.Right, rf.Bottom);
             e.Graphics.DrawLine(drawPen, rf.Right, rf.Top, rf.Right, rf.Bottom);
             if(_isShowAggLine)
             e.Graphics.DrawString("合计", this.Font, Brushes.Black, rf.Left + rf.Width / 2 - e.Graphics.MeasureString("合计", this.Font).Width / 2 - 1f, rf.Top + rf.Height / 2 - e.Graphics.MeasureString("合计", this.Font).Height / 2);
+            drawBrush.Dispose();
+            backgroundBrush.Dispose();
+            drawPen.Dispose();
+            sf.Dispose();
             // Default painting is suppressed so the corner drawing is not overwritten.
             e.Handled = true;
         }
@@ -667,9 +676,12 @@ namespace talraLin
             {
                 if (_columnDeep == 1)
                 {//单表头
-                    if (e.ColumnIndex == -1)
+                    // A single-level header without a tree is drawn here, with the totals line.
+                    if (e.RowIndex == -1 && NadirColumnList == null)
                     {
                         DrawOneColumnCell(e);
+                        if (_isShowAggLine)
+                            DrawAggRow(e);
                         e.Handled = true;
                         return;
                     }
@@ -717,6 +729,15 @@ namespace talraLin
         protected override void Dispose(bool disposing)
         {
             _lineNumBrush.Dispose();
+            if (disposing)
+            {
+                _BackgroundColorBrush.Dispose();
+                _gridBrush.Dispose();
+                _gridLinePen.Dispose();
+                if (_BackColorBrush != null)
+                    _BackColorBrush.Dispose();
+                _treeNode.Dispose();
+            }
             base.Dispose(disposing);
         }
         protected override void OnColumnWidthChanged(DataGridViewColumnEventArgs e)
@@ -881,7 +902,7 @@ namespace talraLin
             }
         }
 
-        private MyDesigner() {}
+        public MyDesigner() {}
 
         private void OnEdit(object sender, EventArgs args)
         {

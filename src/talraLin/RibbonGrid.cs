@@ -115,6 +115,7 @@ namespace talraLin
                         //Draw lower side of DataGrid column header
                         e.Graphics.FillRectangle(downBrush, rectLowerSide);
                         e.Graphics.DrawRectangle(pen, e.CellBounds);
+                        StrFormat.Dispose();
                         pen.Dispose();
                     }
                 }
@@ -158,6 +159,7 @@ namespace talraLin
 
             SolidBrush back = new SolidBrush(DefaultBackColor);
             e.Graphics.FillRectangle(back, e.RowBounds);
+            back.Dispose();
 
             Renderer render = new Renderer();
             // The hover shading is drawn over the plain fill and only in this one state.

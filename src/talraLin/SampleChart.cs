@@ -98,6 +98,7 @@ namespace talraLin
             Process p = Process.Start(Application.StartupPath + "\\altatecDraw.exe", args);
             p.Exited += new EventHandler(p_Exited);
             p.WaitForExit();
+            p.Dispose();
 
             if (ReadOnly)
                 return;

@@ -210,6 +210,10 @@ namespace talraLin
         /// </summary>
         private void ValiSettingForm_Load(object sender, EventArgs e)
         {
+            // The loops below take entries out as they give them rows, so they work on copies:
+            // the caller's dictionaries stay whole for a later load.
+            Dictionary<string, object> ctrlDic = new Dictionary<string, object>(this.ctrlDic);
+            Dictionary<string, string> ctrlDescDic = new Dictionary<string, string>(this.ctrlDescDic);
             if (_settingTable == null)
                 SetupColumns();
             else
@@ -240,7 +244,7 @@ namespace talraLin
                         }
                         dr = ValiInfoToDataRow(vi);
                         _settingTable.Rows.Add(dr);
-                        // Entries are removed from the caller's dictionaries once they have a row.
+                        // Entries are removed from the copies once they have a row.
                         // This stops the two default-row loops below from adding the same control
                         // again.
                         ctrlDescDic.Remove(vi.CtrlName);

@@ -328,6 +328,8 @@ namespace talraLin
                 System.Threading.Thread.Sleep(100);
             }
             gParent.DrawRectangle(penBgColor, control.Left, control.Top, control.Width - 1, control.Height - 1);
+            gParent.Dispose();
+            penBgColor.Dispose();
             errorProvider1.SetError(control, strErrorMsg);
         }
 
@@ -1008,14 +1010,14 @@ namespace talraLin
 
             ValiSettingForm form = new ValiSettingForm();
             form.ListValiInfo = value as List<ValidateInfo>;
-            // Without that root surface, the dialog is not shown.
+            // Without that root surface, the dialog is not shown and the list stays as it was.
             if (rooform != null)
             {
                 form.CtrlDescDic = rooform.GetType().InvokeMember("GetCtrlDescDicForVali", System.Reflection.BindingFlags.InvokeMethod, null, rooform, new object[] { context.Container.Components }) as Dictionary<string, string>;
                 form.CtrlDic = ctls;
             }
             else
-                return null;
+                return value;
             IWindowsFormsEditorService editorService = (IWindowsFormsEditorService)
                         provider.GetService(typeof(IWindowsFormsEditorService));
             editorService.ShowDialog(form);

@@ -30,6 +30,11 @@ namespace talraLin
         /// closed as soon as it is shown. WaitShow clears it.
         /// </summary>
         private volatile bool closeFirst = false;
+        /// <summary>
+        /// The host control's client origin on the screen. WaitShow reads it on the host's own
+        /// thread, because the display thread may not use the host's handle.
+        /// </summary>
+        private Point hostOrigin = Point.Empty;
 
         /// <summary>
         /// 构造函数
@@ -104,14 +109,14 @@ namespace talraLin
                         Form parentForm = ctrl.FindForm();
                         try
                         {
-                            // This opacity is overwritten straight away whenever the control has a
-                            // parent form, so the form's opacity decides in that case.
+                            // A visible control with a parent form takes the form's opacity; a
+                            // hidden control keeps the window invisible.
                             if (!ctrl.Visible)
                                 SetFormOpacity(0);
                             else
                                 SetFormOpacity(0.9f);
 
-                            if (parentForm != null)
+                            if (parentForm != null && ctrl.Visible)
                             {
                                 SetFormOpacity(parentForm.Opacity);
                             }
@@ -171,14 +176,15 @@ namespace talraLin
         /// <param name="Frm">当前设置的等待窗口</param>
         private void SetWaitingFrmLocaltion(Control parent, Control Frm)
         {
-            // Both rectangles are in screen coordinates. ComputeRectLc then takes only widths and
-            // heights from them in the centred case, so the offset is relative to the control.
-            Rectangle rcParent = parent.RectangleToScreen(parent.Bounds);
+            // Both rectangles are in screen coordinates, the host's from the origin WaitShow read.
+            // ComputeRectLc then takes only widths and heights from them in the centred case, so
+            // the offset is relative to the control.
+            Rectangle rcParent = new Rectangle(hostOrigin.X + parent.Left, hostOrigin.Y + parent.Top, parent.Width, parent.Height);
             Rectangle rcChild = Frm.RectangleToScreen(Frm.ClientRectangle);
             Point newLoc = ComputeRectLc(rcParent, rcChild, ContentAlignment.MiddleCenter);//重新设置WaitingForm截矩
-            // The centred offset is turned back into screen coordinates by way of the host
-            // control, which sets where the waiting form appears.
-            Frm.Location = parent.PointToScreen(newLoc);
+            // The centred offset is turned back into screen coordinates by way of the host's
+            // origin, which sets where the waiting form appears.
+            Frm.Location = new Point(hostOrigin.X + newLoc.X, hostOrigin.Y + newLoc.Y);
         }
 
         /// <summary>
@@ -319,6 +325,8 @@ namespace talraLin
                 {
                     sFlog = false;
                     closeFirst = false;
+                    if (ctrl != null && ctrl.IsHandleCreated && !ctrl.IsDisposed)
+                        hostOrigin = ctrl.PointToScreen(Point.Empty);
 
                     if (!string.IsNullOrEmpty(msg))
                     {

@@ -105,7 +105,7 @@ namespace talraLin
         /// <summary>
         /// The string to display when the control is in a NULL state
         /// </summary>
-        [DefaultValue("请选择时间")]
+        [DefaultValue(" ")]
         [Category("Behavior")]
         [Description("The string used to display null values in the control")]
         [Browsable(true)]
@@ -207,7 +207,8 @@ namespace talraLin
             if (m.Msg == WM_ERASEBKGND)
             {
                 Graphics g = Graphics.FromHdc(m.WParam);
-                g.FillRectangle(new SolidBrush(base.BackColor), this.ClientRectangle);
+                using (SolidBrush brush = new SolidBrush(base.BackColor))
+                    g.FillRectangle(brush, this.ClientRectangle);
                 g.Dispose();
             }
             else

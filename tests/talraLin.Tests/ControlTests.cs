@@ -38,6 +38,14 @@ namespace talraLin.Tests
                 Ui.Pump();
                 Assert.False(box.Button.Visible);
 
+                // text that is no number is not stored: the value stays and so does the focus
+                box.Focus();
+                Ui.Pump();
+                box.Text = "abc";
+                other.Focus();
+                Ui.Pump();
+                Assert.Equal(12.5m, t.Rows[0]["price"]);
+
                 box.Text = "无";
                 box.DataBindings["Text"].WriteValue();
                 Assert.Equal(DBNull.Value, t.Rows[0]["price"]);
@@ -84,6 +92,10 @@ namespace talraLin.Tests
 
                 box.InputType = JetTextBox.EditType.Decimal;
                 box.Text = "-0.00";
+                Ui.Raise(box, "OnLeave", EventArgs.Empty);
+                Assert.Equal("0", box.Text);
+                // decimal takes a trailing sign
+                box.Text = "0-";
                 Ui.Raise(box, "OnLeave", EventArgs.Empty);
                 Assert.Equal("0", box.Text);
 
@@ -206,6 +218,13 @@ namespace talraLin.Tests
                     Assert.Equal(Color.Red.ToArgb(), after.GetPixel(30, 10).ToArgb());
                     Assert.NotEqual(Color.Red.ToArgb(), after.GetPixel(60, 10).ToArgb());
                 }
+                // repainting a part of the box draws that part of the panned image, at its scale
+                using (Bitmap part = new Bitmap(box.Width, box.Height))
+                {
+                    using (Graphics g = Graphics.FromImage(part))
+                        Ui.Raise(box, "OnPaint", new PaintEventArgs(g, new Rectangle(20, 0, 20, 20)));
+                    Assert.Equal(Color.Red.ToArgb(), part.GetPixel(30, 10).ToArgb());
+                }
 
                 box.ReadOnly = true;
                 box.CanDownLoad = false;
@@ -218,6 +237,15 @@ namespace talraLin.Tests
                 Assert.False(menu.Items[3].Enabled);
                 menu.Close();
 
+                // choosing a file that is no image from the menu says so and keeps the picture
+                string bad = Path.Combine(dir, "bad.png");
+                File.WriteAllText(bad, "no image");
+                box.ReadOnly = false;
+                Image kept = box.Image;
+                shown = Ui.AnsweringMessageBoxes(() => Choosing(box, bad, () => menu.Items[0].PerformClick()));
+                Assert.Contains(shown, s => s.Contains("不是有效的图片"));
+                Assert.Same(kept, box.Image);
+
                 box.Clear();
                 Assert.Null(box.Image);
             }
@@ -226,6 +254,36 @@ namespace talraLin.Tests
                 form.Dispose();
                 Directory.Delete(dir, true);
             }
+        }
+
+        /// <summary>
+        /// Runs the action while answering the box's open-file dialog with the file, as a user
+        /// types its name and presses Open (the fields are those of Mono's dialog).
+        /// </summary>
+        private static void Choosing(ExPictureBox box, string file, Action run)
+        {
+            const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+            object dialog = typeof(ExPictureBox).GetField("openFileDialog", flags).GetValue(box);
+            Func<string, object> part = name => typeof(FileDialog).GetField(name, flags).GetValue(dialog);
+            bool done = false;
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += delegate
+            {
+                if (done || !((Form)part("form")).Visible) return;
+                done = true;
+                ((ComboBox)part("fileNameComboBox")).Text = file;
+                ((Button)part("openSaveButton")).PerformClick();
+            };
+            timer.Start();
+            try
+            {
+                run();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+            Assert.True(done, "the open-file dialog was answered");
         }
 
         [Fact]

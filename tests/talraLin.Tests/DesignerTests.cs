@@ -74,6 +74,21 @@ namespace talraLin.Tests
             Assert.Equal(ValidateTypes.Regex, name.ValidateType);
             Assert.Equal("^a", name.RegexValidateText);
             Assert.Equal(ValidateTypes.MustRightZero, rules.Single(r => r.CtrlName == "grid|colQty|qty").ValidateType);
+
+            // a dialog shown twice with the same dictionaries keeps every saved rule
+            ValiSettingForm again = new ValiSettingForm(rules, new Dictionary<string, string> { { "tbName", "名称" } });
+            again.CtrlDic = new Dictionary<string, object> { { "tbName", box }, { "grid", grid } };
+            for (int i = 0; i < 2; i++)
+                Ui.WhenOpen<ValiSettingForm>(f => Ui.Find<Button>(f, "btn_ok").PerformClick(), () => again.ShowDialog());
+            Assert.Equal(ValidateTypes.Regex, rules.Single(r => r.CtrlName == "tbName").ValidateType);
+            again.Dispose();
+
+            // without the host's design surface no dialog opens and the rules stay as they are
+            Container bare = new Container();
+            Validator alone = new Validator();
+            bare.Add(alone, "alone");
+            EditorHost none = new EditorHost(alone, f => { }, bare);
+            Assert.Same(rules, new ValidateSettingEditor().EditValue(none, none, rules));
         }
 
         [Fact]

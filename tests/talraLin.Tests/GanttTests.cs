@@ -104,6 +104,39 @@ namespace talraLin.Tests
         }
 
         [Fact]
+        public void GanttView_PaintsTasksWithMissingActualFields_AndHoversARowWithoutADataRow()
+        {
+            DataTable t = GridTests.Tasks(Begin);
+            t.Columns.Add("actStartDate", typeof(DateTime));
+            t.Columns.Add("actEndDate", typeof(DateTime));
+            t.Columns.Add("state", typeof(string));
+            // 设计 is done with no actual end; 开发 is under way, and no percent field is set
+            t.Rows[1]["state"] = "已完成";
+            t.Rows[1]["actStartDate"] = Begin.AddDays(2);
+            t.Rows[2]["state"] = "已开始";
+            t.Rows[2]["actStartDate"] = Begin.AddDays(5);
+            TreeGridView tgv;
+            GanttView gantt;
+            Form form = Show(out tgv, out gantt, t);
+            try
+            {
+                gantt.TaskStateFieldName = "state";
+                // 开发's actual bar runs from day 5 for its planned three days, below its planned bar
+                using (Bitmap painted = Ui.Paint(gantt))
+                    Assert.Equal(Color.Yellow.ToArgb(), painted.GetPixel(100, BarY(tgv, 2) - 3 + 8 + 2 + 4).ToArgb());
+
+                // a row the code adds, with no data row, has no bar to hover
+                tgv.Rows.Add();
+                Ui.Raise(gantt, "OnMouseMove", Ui.Mouse(MouseButtons.None, 100, BarY(tgv, 5), 0));
+                Assert.Equal(Cursors.Default, gantt.Cursor);
+            }
+            finally
+            {
+                form.Dispose();
+            }
+        }
+
+        [Fact]
         public void GanttView_DrawsRelationArrowsOnlyWhileItHasARelationSource()
         {
             DataTable relations = new DataTable();

@@ -89,6 +89,15 @@ namespace talraLin.Tests
                 Assert.Equal(rig.Grid.Width, sum.Width);
                 sum.Refresh();
                 Ui.Pump();
+
+                // paired with another detail grid, a new source on the first grid leaves the totals alone
+                DataGridView other = new DataGridView { Top = 300 };
+                rig.Form.Controls.Add(other);
+                other.DataSource = GridTests.Products();
+                rig.Helper.DgvComputeRow.DataGridViewDetail = other;
+                DataGridViewColumn first = sum.Columns[0];
+                rig.Grid.DataSource = new BindingSource(rig.Table, null);
+                Assert.Same(first, sum.Columns[0]);
             }
         }
 
@@ -179,6 +188,17 @@ namespace talraLin.Tests
                 Assert.Equal(4m, rig.Table.Rows[2]["amount"]);
                 // the formula column is read-only in the grid (GridColReadOnly is true by default)
                 Assert.True(rig.Grid.Columns["colAmount"].ReadOnly);
+
+                // bound to a DataSet, the formula goes to the table DataMember names (Mono's grid
+                // clears its own DataMember when DataSource is set, so a BindingSource names it)
+                DataTable second = GridTests.Products();
+                second.TableName = "second";
+                second.Columns.Add("amount", typeof(decimal));
+                DataSet tables = new DataSet();
+                tables.Tables.Add(new DataTable("first"));
+                tables.Tables.Add(second);
+                rig.Grid.DataSource = new BindingSource(tables, "second");
+                Assert.Equal(2.5m, second.Rows[0]["amount"]);
 
                 // 取消 keeps the list it was given; with no grid the list comes back unchanged
                 host = new EditorHost(rig.Helper, f => Ui.Find<Button>(f, "btnCancel").PerformClick());

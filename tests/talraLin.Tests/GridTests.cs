@@ -41,8 +41,7 @@ namespace talraLin.Tests
 
                 // the "编辑标题列" verb, from the designer the design host creates for the grid:
                 // put qty and price under a parent "组", with level heights 20,17
-                ControlDesigner designer = (ControlDesigner)Activator.CreateInstance(typeof(MutilColumnDGV).Assembly.GetType(
-                    ((DesignerAttribute)TypeDescriptor.GetAttributes(grid)[typeof(DesignerAttribute)]).DesignerTypeName.Split(',')[0]), true);
+                ControlDesigner designer = (ControlDesigner)TypeDescriptor.CreateDesigner(grid, typeof(IDesigner));
                 new Container().Add(grid, "grid");
                 designer.Initialize(grid);
                 Ui.WhenOpen<MutilColumnSetForm>(f =>
@@ -124,6 +123,42 @@ namespace talraLin.Tests
         }
 
         [Fact]
+        public void MutilColumnDGV_SingleHeaderShowsTotals_LevelsPastTheHeightListTakeColumnHeight()
+        {
+            MutilColumnDGV grid = new MutilColumnDGV { Size = new Size(400, 200) };
+            Form form = Ui.Show(grid);
+            try
+            {
+                // one level and no header tree: the totals line shows the sums
+                grid.DataSource = Products();
+                grid.IsShowAggLine = true;
+                using (Bitmap header = Ui.Paint(grid))
+                    Assert.True(ShowsSum(header, grid, 1, "7"));
+
+                // three levels with one listed height: qty sits under 组 and 子
+                grid.ColumnTree.AddRange(new[] { new TreeNode("name") { Name = "name" },
+                    new TreeNode("组", new[] { new TreeNode("子", new[] { new TreeNode("qty") { Name = "qty" } }) }), new TreeNode("price") { Name = "price" } });
+                grid.ColumnDeep = 3;
+                grid.EachColumnHeigt = new List<int> { 20, 17, 17 };
+                Rectangle headers = new Rectangle(0, 0, grid.Width, grid.ColumnHeadersHeight);
+                using (Bitmap listed = Ui.Paint(grid))
+                {
+                    grid.EachColumnHeigt = new List<int> { 20 };
+                    using (Bitmap unlisted = Ui.Paint(grid))
+                        Assert.True(Ui.Same(listed, unlisted, headers));
+                }
+                // a tree deeper than ColumnDeep paints
+                grid.ColumnDeep = 2;
+                grid.EachColumnHeigt = new List<int> { 20, 17 };
+                Ui.Paint(grid).Dispose();
+            }
+            finally
+            {
+                form.Dispose();
+            }
+        }
+
+        [Fact]
         public void MutilColumnEditor_RenamesAndUngroupsHeaderNodes_GroupsOnlyAdjacentNodes()
         {
             MutilColumnDGV grid = new MutilColumnDGV();
@@ -153,6 +188,19 @@ namespace talraLin.Tests
             tree.SetValue(grid, result);
             Assert.Equal(new[] { "A", "乙", "C" }, grid.ColumnTree.Cast<TreeNode>().Select(n => n.Text).ToArray());
             Assert.Equal(new[] { "a", "b", "c" }, grid.NadirColumnList.Cast<TreeNode>().Select(n => n.Name).ToArray());
+
+            // with no tree yet, each unbound column gets its own node
+            MutilColumnDGV plain = new MutilColumnDGV();
+            foreach (string header in new[] { "X", "Y", "Z" })
+                plain.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = header });
+            context = new EditorHost(plain, c => { });
+            string[] nodes = null;
+            Ui.WhenOpen<MutilColumnSetForm>(f =>
+            {
+                nodes = Ui.Find<TreeView>(f, "tvColumns").Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+                Ui.Find<Button>(f, "btnOK").PerformClick();
+            }, () => editor.EditValue(context, context, plain.ColumnTree));
+            Assert.Equal(new[] { "X", "Y", "Z" }, nodes);
         }
 
         [Fact]

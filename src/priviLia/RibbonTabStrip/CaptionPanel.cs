@@ -76,7 +76,7 @@ namespace priviLia.RibbonTabStrip
         public Color BorderColor
         {
             get { return _borderColor; }
-            set { _borderColor = value; _caption.BorderColor = value; }
+            set { _borderColor = value; _caption.BorderColor = value; this.Invalidate(); }
         }
 
         #region Cap属性
@@ -347,17 +347,19 @@ namespace priviLia.RibbonTabStrip
         {
             if (canCollapse)
             {
+                // A collapsed panel shows the expand image; an expanded one shows TopLeft, as
+                // CanCollapse sets it.
                 if (!_collapsed)
                 {
                     Collapsed = true;
                     this.Height = _caption.Height + 6;
-                    _caption.CaptionImage = Resources.TopLeft;
+                    _caption.CaptionImage = Resources.treemenuleft_f2;
                 }
                 else
                 {
                     Collapsed = false;
                     this.Height = oldHeight;
-                    _caption.CaptionImage = Resources.treemenuleft_f2;
+                    _caption.CaptionImage = Resources.TopLeft;
                 }
             }
         }
@@ -464,9 +466,9 @@ namespace priviLia.RibbonTabStrip
         {
             base.OnControlRemoved(e);
             // Removing a new delegate instance still detaches the handler, because delegates to
-            // the same method and target compare equal. The LocationChanged handler is not
-            // detached here.
+            // the same method and target compare equal.
             e.Control.DockChanged -= new EventHandler(Control_DockChanged);
+            e.Control.LocationChanged -= new EventHandler(Control_LocationChanged);
         }
 
         #region ISupportInitialize 成员
