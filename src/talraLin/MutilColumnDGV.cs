@@ -481,8 +481,9 @@ namespace talraLin
                     else
                         _height += _eachColumnHeigt[i];
                 }
-                if (_columnDeep - Math.Max(start, _eachColumnHeigt.Count) > 0)
-                    _height += (_columnDeep - Math.Max(start, _eachColumnHeigt.Count)) * _columnHeight;
+                int listed = Math.Max(start, _eachColumnHeigt.Count);
+                if (_columnDeep > listed)
+                    _height += (_columnDeep - listed) * _columnHeight;
                 return _height;
             }
 
