@@ -170,8 +170,8 @@ namespace talraLin
             {
                 // The window DC includes the nonclient border, so drawing at 0,0 reaches the
                 // border itself. With a zero handle nothing is drawn and nothing is released.
-                IntPtr desktopDC = GetWindowDC(m.HWnd);
-                if (desktopDC.ToInt32() == 0)
+                IntPtr windowDC = GetWindowDC(m.HWnd);
+                if (windowDC.ToInt32() == 0)
                 {
                     return;
                 }
@@ -207,7 +207,7 @@ namespace talraLin
                         pen = new Pen(color, f);
                     }
                     else pen = new Pen(this._BorderColor, 1);
-                    Graphics g = Graphics.FromHdc(desktopDC);
+                    Graphics g = Graphics.FromHdc(windowDC);
                     g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
                     // Width - 1 and Height - 1 keep the outline inside the window, so a 100 x 20
                     // box gets a rectangle from (0,0) to (99,19).
@@ -215,9 +215,9 @@ namespace talraLin
                     pen.Dispose();
                     g.Dispose();
                 }
-                m.Result = new System.IntPtr(0);
+                m.Result = IntPtr.Zero;
                 // Pairs with the GetWindowDC above, and every non-zero DC is released here.
-                ReleaseDC(m.HWnd, desktopDC);
+                ReleaseDC(m.HWnd, windowDC);
             }
         }
 
@@ -401,7 +401,7 @@ namespace talraLin
             // The text after the paste is built by replacing the selection with the clipboard
             // text. Returning true swallows the key, so an invalid paste never happens.
             if (keyData == (Keys.V | Keys.Control) ||
-                keyData == (Keys.Space | Keys.Back | Keys.Shift | Keys.LButton | Keys.MButton))
+                keyData == (Keys.Insert | Keys.Shift))
             {
                 IDataObject dataObj;
 
