@@ -270,11 +270,11 @@ namespace priviLia.RibbonTabStrip
         /// <summary>
         /// These shadow bitmaps are static, so every panel instance shares them.
         /// </summary>
-        private static Image shadowDownRight = (Image)(new Bitmap(Resources.tshadowdownright));
-        private static Image shadowDownLeft = (Image)(new Bitmap(Resources.tshadowdownleft));
-        private static Image shadowDown = (Image)(new Bitmap(Resources.tshadowdown));
-        private static Image shadowRight = (Image)(new Bitmap(Resources.tshadowright));
-        private static Image shadowTopRight = (Image)(new Bitmap(Resources.tshadowtopright));
+        private static Image shadowDownRight = new Bitmap(Resources.tshadowdownright);
+        private static Image shadowDownLeft = new Bitmap(Resources.tshadowdownleft);
+        private static Image shadowDown = new Bitmap(Resources.tshadowdown);
+        private static Image shadowRight = new Bitmap(Resources.tshadowright);
+        private static Image shadowTopRight = new Bitmap(Resources.tshadowtopright);
 
         private int				shadowSize = 5;
         private int             shadowMargin = 2;
@@ -367,14 +367,12 @@ namespace priviLia.RibbonTabStrip
         {
             base.OnPaint(e);
             System.Drawing.Graphics graphics = e.Graphics;
-            // The names look swapped: downBrush tiles the right-edge image and is drawn on the
-            // right side, while rightBrush tiles the bottom image and is drawn along the bottom.
-            TextureBrush downBrush = new TextureBrush(shadowRight, System.Drawing.Drawing2D.WrapMode.Tile);
-            TextureBrush rightBrush = new TextureBrush(shadowDown, System.Drawing.Drawing2D.WrapMode.Tile);
+            TextureBrush rightBrush = new TextureBrush(shadowRight, System.Drawing.Drawing2D.WrapMode.Tile);
+            TextureBrush downBrush = new TextureBrush(shadowDown, System.Drawing.Drawing2D.WrapMode.Tile);
             // The texture origin is moved to the edge it fills so the tiles line up with the
             // strip, not with the panel origin.
-            rightBrush.TranslateTransform(0, this.Height - shadowSize);
-            downBrush.TranslateTransform(this.Width - shadowSize, 0);
+            downBrush.TranslateTransform(0, this.Height - shadowSize);
+            rightBrush.TranslateTransform(this.Width - shadowSize, 0);
 
             // The bottom strip starts after shadowSize + shadowMargin (7 with the defaults) so the
             // bottom-left corner image fits there. The right strip likewise starts below the
@@ -384,8 +382,8 @@ namespace priviLia.RibbonTabStrip
             Rectangle rcRight = new Rectangle(Width - shadowSize, shadowSize + shadowMargin,
                 shadowSize, Height - (2 * shadowSize + shadowMargin));
 
-            graphics.FillRectangle(rightBrush, rcDown);
-            graphics.FillRectangle(downBrush, rcRight);
+            graphics.FillRectangle(downBrush, rcDown);
+            graphics.FillRectangle(rightBrush, rcRight);
 
             graphics.DrawImage(shadowTopRight, new System.Drawing.Rectangle(Width - shadowSize, shadowMargin, shadowSize, shadowSize));
             graphics.DrawImage(shadowDownRight, new System.Drawing.Rectangle(Width - shadowSize, Height - shadowSize, shadowSize, shadowSize));
@@ -393,22 +391,22 @@ namespace priviLia.RibbonTabStrip
 
             // The body rectangle stops shadowSize + 2 short of the right and bottom, leaving room
             // for the shadow. On a 315x261 panel it is 308x254 at (1,1).
-            Rectangle rcShadow = new Rectangle(1, 1, this.Width - (shadowSize + 2), this.Height - (shadowSize + 2));
+            Rectangle rcBody = new Rectangle(1, 1, this.Width - (shadowSize + 2), this.Height - (shadowSize + 2));
 
             // A LinearGradientBrush throws on an empty rectangle, so the fill is skipped when the
             // panel is too small.
-            if (rcShadow.Height > 0 && rcShadow.Width > 0)
+            if (rcBody.Height > 0 && rcBody.Width > 0)
             {
-                using (System.Drawing.Drawing2D.LinearGradientBrush brush = new System.Drawing.Drawing2D.LinearGradientBrush(rcShadow, PanelColorS, PanelColorE, 1.0F, true))
+                using (System.Drawing.Drawing2D.LinearGradientBrush brush = new System.Drawing.Drawing2D.LinearGradientBrush(rcBody, PanelColorS, PanelColorE, 1.0F, true))
                 {
-                    graphics.FillRectangle(brush, rcShadow);
+                    graphics.FillRectangle(brush, rcBody);
                 }
             }
 
 
             using (Pen pen = new Pen(BorderColor))
             {
-                graphics.DrawRectangle(pen, rcShadow);
+                graphics.DrawRectangle(pen, rcBody);
             }
             rightBrush.Dispose(); 
             downBrush.Dispose();
