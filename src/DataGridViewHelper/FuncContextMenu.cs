@@ -737,9 +737,8 @@ namespace DataGridViewHelper
             //复制被选择的列和行
             //处理隐藏列和转场后列
             SortedDictionary<int, DataGridViewColumn> cs = new SortedDictionary<int, DataGridViewColumn>();
-            foreach (object item in dgv.Columns)
+            foreach (DataGridViewColumn dc in dgv.Columns)
             {
-                DataGridViewColumn dc = (DataGridViewColumn)item;
                 if (!dc.Visible) continue;
                 cs.Add(dc.DisplayIndex, dc);
             }
@@ -765,9 +764,8 @@ namespace DataGridViewHelper
             //输出头
             if (dgv.ClipboardCopyMode == DataGridViewClipboardCopyMode.EnableAlwaysIncludeHeaderText)
             {
-                foreach (DataGridViewColumn item in cs.Values)
+                foreach (DataGridViewColumn dc in cs.Values)
                 {
-                    DataGridViewColumn dc = (DataGridViewColumn)item;
                     if (dc.DisplayIndex < LeftDisplayIndex || dc.DisplayIndex > RightDisplayIndex) continue;
 
                     sb.Append(dc.HeaderText);
@@ -795,9 +793,8 @@ namespace DataGridViewHelper
                 string sline = "";
                 string sline1 = "";
                 bool hasData = false;
-                foreach (DataGridViewColumn item in cs.Values)
+                foreach (DataGridViewColumn dc in cs.Values)
                 {
-                    DataGridViewColumn dc = (DataGridViewColumn)item;
                     // An unselected cell inside the column span still emits an empty field, so the
                     // columns stay aligned across rows.
                     if (!row.Cells[dc.Index].Selected)

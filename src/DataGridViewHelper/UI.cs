@@ -232,12 +232,12 @@ namespace DataGridViewHelper
 
                         //Draw with the built parameters.
                         e.Graphics.DrawString(strRowNumber, e.InheritedRowStyle.Font,
-                                               oBrush, e.RowBounds.Location.X + 10 - strRowNumber.Length + 1, (float)(e.RowBounds.Location.Y + 4), strFormat);
+                                               oBrush, e.RowBounds.Location.X + 10 - strRowNumber.Length + 1, e.RowBounds.Location.Y + 4, strFormat);
                     }
                     finally
                     {
                         if (oBrush != null)
-                            ((IDisposable)oBrush).Dispose();
+                            oBrush.Dispose();
                         strFormat.Dispose();
                     }
                 }

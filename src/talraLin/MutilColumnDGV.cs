@@ -418,7 +418,7 @@ namespace talraLin
             }
             finally
             {
-                if (backgroundBrush != null) ((IDisposable)backgroundBrush).Dispose();
+                if (backgroundBrush != null) backgroundBrush.Dispose();
             }
             // The gradient is drawn before the lines and caption so they stay on top of it.
             DrawColumnHeader(e.Graphics, Rectangle.Ceiling(rf));
@@ -441,7 +441,7 @@ namespace talraLin
             }
             finally
             {
-                if (frecolorBrush != null) ((IDisposable)frecolorBrush).Dispose();
+                if (frecolorBrush != null) frecolorBrush.Dispose();
             }
             if (node.Level == 0)
             {
@@ -653,7 +653,7 @@ namespace talraLin
             }
             finally
             {
-                if (backgroundBrush != null) ((IDisposable)backgroundBrush).Dispose();
+                if (backgroundBrush != null) backgroundBrush.Dispose();
             }
             DrawColumnHeader(e.Graphics, rf);
             e.Graphics.DrawLine(_gridLinePen, rf.Left, rf.Bottom, rf.Right, rf.Bottom);
@@ -856,7 +856,7 @@ namespace talraLin
             // The top 40% and bottom 60% get separate gradients. For height 20 the top part is 8
             // pixels and the bottom starts at 8 with 13 pixels, overlapping by one.
             y = (int)(height * 0.4);
-            hg = (float)(height - y) - 1;
+            hg = height - y - 1;
             OfficeColorTable _colorTable = new OfficeColorTable();
             Rectangle topRect = new Rectangle(CellBounds.X, CellBounds.Y, top, y);
             Rectangle bottomRect = new Rectangle(CellBounds.X, CellBounds.Y + y, top, height - y+1);
