@@ -848,18 +848,17 @@ namespace talraLin
 
         protected void DrawColumnHeader(Graphics g, Rectangle CellBounds)
         {
-            int y, height, top;
+            int y, height, width;
             float hg;
             height = CellBounds.Height;
-            // Holds the cell width despite its name.
-            top = CellBounds.Width;
+            width = CellBounds.Width;
             // The top 40% and bottom 60% get separate gradients. For height 20 the top part is 8
             // pixels and the bottom starts at 8 with 13 pixels, overlapping by one.
             y = (int)(height * 0.4);
             hg = height - y - 1;
             OfficeColorTable _colorTable = new OfficeColorTable();
-            Rectangle topRect = new Rectangle(CellBounds.X, CellBounds.Y, top, y);
-            Rectangle bottomRect = new Rectangle(CellBounds.X, CellBounds.Y + y, top, height - y+1);
+            Rectangle topRect = new Rectangle(CellBounds.X, CellBounds.Y, width, y);
+            Rectangle bottomRect = new Rectangle(CellBounds.X, CellBounds.Y + y, width, height - y+1);
             // A gradient brush cannot be built on a zero-height rectangle, so very short cells are
             // left unpainted.
             if (topRect.Height == 0 || bottomRect.Height == 0)
