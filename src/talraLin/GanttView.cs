@@ -878,11 +878,11 @@ namespace talraLin
             if (iFirstDisRow == -1) return;// 当前没有可见的行
             int y = _headerRowHigh *2;
 
-            Brush WBS_Br = new SolidBrush(Color.FromArgb(255, Color.Blue));	//蓝色画刷
-            Brush WBS_Br2= new SolidBrush(Color.FromArgb(255, Color.Yellow));	//黄色画刷
-            Brush WBS_Br3 = new SolidBrush(Color.FromArgb(255, Color.Green));	//绿色画刷
-            Brush WBS_Br4 = new SolidBrush(Color.FromArgb(255, Color.Red));		//红色画刷
-            Brush WBS_Br5 = new SolidBrush(Color.FromArgb(255, Color.Black));	//黑色画刷
+            Brush blueBrush = new SolidBrush(Color.FromArgb(255, Color.Blue));	//蓝色画刷
+            Brush yellowBrush= new SolidBrush(Color.FromArgb(255, Color.Yellow));	//黄色画刷
+            Brush greenBrush = new SolidBrush(Color.FromArgb(255, Color.Green));	//绿色画刷
+            Brush redBrush = new SolidBrush(Color.FromArgb(255, Color.Red));		//红色画刷
+            Brush blackBrush = new SolidBrush(Color.FromArgb(255, Color.Black));	//黑色画刷
 
             Pen p = new Pen(Color.Black);//黑色笔				
             p.StartCap = LineCap.DiamondAnchor;					
@@ -890,9 +890,9 @@ namespace talraLin
             p.Width = _ganttBarHeight - 2;
 
             //数据节点区域高亮显示结果集
-            List<Rectangle> RedBarTask = new List<Rectangle>();
+            List<Rectangle> BlueTask = new List<Rectangle>();
             List<Rectangle> LowlightTask = new List<Rectangle>();
-            List<Rectangle> BlueShallowTask = new List<Rectangle>();	//浅蓝色区 实质是结果节点的进度条
+            List<Rectangle> GreenTask = new List<Rectangle>();	//绿色区 实质是结果节点的进度条
 
             List<Rectangle> YellowTask = new List<Rectangle>();//已开始
             List<Rectangle> 关键路径Task = new List<Rectangle>();//关键路径
@@ -900,97 +900,97 @@ namespace talraLin
             // Walks only rows the grid is displaying and stops at the first hidden one; Y advances
             // by each grid row's own height so variable row heights stay aligned.
             for (; iFirstDisRow < _tgv.Rows.Count; iFirstDisRow++){
-				DataGridViewRow dr=_tgv.Rows[iFirstDisRow];
-				if(!dr.Displayed){
+				DataGridViewRow gridRow=_tgv.Rows[iFirstDisRow];
+				if(!gridRow.Displayed){
 					break;
     			}
 				//取得行数据DataRow
-				DataRow dr1=_tgv.GetDataRowForNode(iFirstDisRow);
-				if(dr1==null){
-					y+=dr.Height;
+				DataRow dataRow=_tgv.GetDataRowForNode(iFirstDisRow);
+				if(dataRow==null){
+					y+=gridRow.Height;
 					continue;
 				}
-				if (dr1[_startDateFieldName] == DBNull.Value || dr1[_endDateFieldName] == DBNull.Value)
+				if (dataRow[_startDateFieldName] == DBNull.Value || dataRow[_endDateFieldName] == DBNull.Value)
 				{
-					y += dr.Height;
+					y += gridRow.Height;
 					continue;
 				}
 			
 				//获得当前节点的区域
-				Rectangle rcNodeArea = GetBarLocaltion((DateTime)dr1[_startDateFieldName], (DateTime)dr1[_endDateFieldName]);
+				Rectangle rcNodeArea = GetBarLocaltion((DateTime)dataRow[_startDateFieldName], (DateTime)dataRow[_endDateFieldName]);
 
 
 				// The bar sits above the row's midline so a second bar of the same height (actual
 				// dates) fits below it; with a 20px row and 8px bar: 20-16-2=2, /2=1, so the
 				// planned bar starts 1px into the row and the actual bar 10px into it.
-				rcNodeArea.Y = y + (dr.Height- _ganttBarHeight * 2 - 2)/2;
+				rcNodeArea.Y = y + (gridRow.Height- _ganttBarHeight * 2 - 2)/2;
 				rcNodeArea.Height = _ganttBarHeight;
 
 				//获得该节点的当期依赖的其它节点的结果集					
-				DrawTaskRelation(g, iFirstDisRow,dr1, rcNodeArea);
+				DrawTaskRelation(g, iFirstDisRow,dataRow, rcNodeArea);
 				
-				if (dr1.Table.Columns.Contains(_taskTypeFieldName))
+				if (dataRow.Table.Columns.Contains(_taskTypeFieldName))
 				{
-					if (dr1[_taskTypeFieldName] != DBNull.Value && dr1[_taskTypeFieldName] != null)
+					if (dataRow[_taskTypeFieldName] != DBNull.Value && dataRow[_taskTypeFieldName] != null)
 					{
 						// Summary rows are drawn as a diamond-capped line and skip progress and
 						// critical-path handling; milestones likewise only draw a flag.
-						if (string.Compare("WBS", dr1[_taskTypeFieldName].ToString(), StringComparison.CurrentCultureIgnoreCase) == 0)	//判断是否是分类汇总
+						if (string.Compare("WBS", dataRow[_taskTypeFieldName].ToString(), StringComparison.CurrentCultureIgnoreCase) == 0)	//判断是否是分类汇总
 						{
 							g.DrawLine(p, rcNodeArea.Location.X, rcNodeArea.Y + 3, rcNodeArea.X + rcNodeArea.Width, rcNodeArea.Y + 3);	//分类汇总直接画线
-							y = y + dr.Height;
+							y = y + gridRow.Height;
 							continue;
 						}
-						else if ("开工里程碑".Equals(dr1[_taskTypeFieldName]))
+						else if ("开工里程碑".Equals(dataRow[_taskTypeFieldName]))
 						{
 							g.DrawImage(talraLin.Properties.Resources.flag_s, rcNodeArea.Location);
-							y = y + dr.Height;
+							y = y + gridRow.Height;
 							continue;
 						}
-						else if ("完工里程碑".Equals(dr1[_taskTypeFieldName]))
+						else if ("完工里程碑".Equals(dataRow[_taskTypeFieldName]))
 						{
 							g.DrawImage(talraLin.Properties.Resources.flag_e, rcNodeArea.Location);
-							y = y + dr.Height;
+							y = y + gridRow.Height;
 							continue;
 						}
 					}
 				}
 				// Bars are collected per colour and filled in one call each after the loop; later
 				// fills paint over earlier ones, so critical-path red covers the blue planned bar.
-				RedBarTask.Add(rcNodeArea);
+				BlueTask.Add(rcNodeArea);
 
 				//判断该节点是否在关键路径上
-				if (dr1.Table.Columns.Contains(_isKeyTaskFieldName))
+				if (dataRow.Table.Columns.Contains(_isKeyTaskFieldName))
 				{
-					if (dr1[_isKeyTaskFieldName] != DBNull.Value && dr1[_isKeyTaskFieldName] != null && true.Equals(dr1[_isKeyTaskFieldName]))
+					if (dataRow[_isKeyTaskFieldName] != DBNull.Value && dataRow[_isKeyTaskFieldName] != null && true.Equals(dataRow[_isKeyTaskFieldName]))
 					{
 						关键路径Task.Add(rcNodeArea);
 					}
 				}
 
 				//计算该节点的 进度条上百分比
-				if (!string.IsNullOrEmpty(_taskStateFieldName) && dr1.Table.Columns.Contains(_taskStateFieldName))
+				if (!string.IsNullOrEmpty(_taskStateFieldName) && dataRow.Table.Columns.Contains(_taskStateFieldName))
 				{
-					if (string.Format("{0}", dr1[_taskStateFieldName]) != "")//如果存在节点进度状态
+					if (string.Format("{0}", dataRow[_taskStateFieldName]) != "")//如果存在节点进度状态
 					{
-						if (string.Format("{0}", dr1[_taskStateFieldName]) == "已开始")
+						if (string.Format("{0}", dataRow[_taskStateFieldName]) == "已开始")
 						{
-							if (dr1[_actStartDateFieldName] != DBNull.Value)
+							if (dataRow[_actStartDateFieldName] != DBNull.Value)
 							{
 								// An in-progress task's actual bar takes the planned duration
 								// starting from the actual start date.
-								TimeSpan PreCalTs = (DateTime)dr1[_endDateFieldName] - (DateTime)dr1[_startDateFieldName];
+								TimeSpan PreCalTs = (DateTime)dataRow[_endDateFieldName] - (DateTime)dataRow[_startDateFieldName];
 								int PreCalLg = PreCalTs.Days;
-								Rectangle rcNodeActArea = GetBarLocaltion((DateTime)dr1[_actStartDateFieldName], PreCalLg);
+								Rectangle rcNodeActArea = GetBarLocaltion((DateTime)dataRow[_actStartDateFieldName], PreCalLg);
 								rcNodeActArea.Y = rcNodeArea.Y + _ganttBarHeight +2;
 								rcNodeActArea.Height = _ganttBarHeight;
 								YellowTask.Add(rcNodeActArea);
 								
 								// With no percent field set, no progress is drawn.
-								if (!string.IsNullOrEmpty(_taskPctFieldName) && dr1[_taskPctFieldName] != DBNull.Value)
+								if (!string.IsNullOrEmpty(_taskPctFieldName) && dataRow[_taskPctFieldName] != DBNull.Value)
 								{
 									decimal pctdcm = decimal.Zero;
-									decimal.TryParse(dr1[_taskPctFieldName].ToString(), out pctdcm);
+									decimal.TryParse(dataRow[_taskPctFieldName].ToString(), out pctdcm);
 									// The percent field is treated as 0 to 100; text that fails to
 									// parse leaves zero and gives an empty progress bar.
 									pctdcm = pctdcm / 100;
@@ -998,10 +998,10 @@ namespace talraLin
 									rcPredictedWorkDurationCompleted.Width = (int)(rcPredictedWorkDurationCompleted.Width * pctdcm);
 									rcPredictedWorkDurationCompleted.Y += 2;
 									rcPredictedWorkDurationCompleted.Height -= 4;
-									BlueShallowTask.Add(rcPredictedWorkDurationCompleted);
-									if (dr1.Table.Columns.Contains(_isKeyTaskFieldName))
+									GreenTask.Add(rcPredictedWorkDurationCompleted);
+									if (dataRow.Table.Columns.Contains(_isKeyTaskFieldName))
 									{
-										if (dr1[_isKeyTaskFieldName] != DBNull.Value && dr1[_isKeyTaskFieldName] != null && true.Equals(dr1[_isKeyTaskFieldName]))
+										if (dataRow[_isKeyTaskFieldName] != DBNull.Value && dataRow[_isKeyTaskFieldName] != null && true.Equals(dataRow[_isKeyTaskFieldName]))
 										{
 											关键路径Task.Add(rcPredictedWorkDurationCompleted);
 										}
@@ -1009,32 +1009,32 @@ namespace talraLin
 								}
 							}
 						}
-						if (string.Format("{0}", dr1[_taskStateFieldName]) == "已完成")
+						if (string.Format("{0}", dataRow[_taskStateFieldName]) == "已完成")
 						{
 							// The actual bar needs both actual dates.
-							if (dr1[_actStartDateFieldName] != DBNull.Value && dr1[_actEndDateFieldName] != DBNull.Value)
+							if (dataRow[_actStartDateFieldName] != DBNull.Value && dataRow[_actEndDateFieldName] != DBNull.Value)
 							{
-								Rectangle rcNodeActArea = GetBarLocaltion((DateTime)dr1[_actStartDateFieldName], (DateTime)dr1[_actEndDateFieldName]);
+								Rectangle rcNodeActArea = GetBarLocaltion((DateTime)dataRow[_actStartDateFieldName], (DateTime)dataRow[_actEndDateFieldName]);
 								rcNodeActArea.Y = rcNodeArea.Y + _ganttBarHeight + 2;
 								rcNodeActArea.Height = _ganttBarHeight;
-								BlueShallowTask.Add(rcNodeActArea);
+								GreenTask.Add(rcNodeActArea);
 							}
 						}
 					}
 				}
-				y = y + dr.Height;//根据节点相应的高度计算出绘制进度条 纵坐标值
+				y = y + gridRow.Height;//根据节点相应的高度计算出绘制进度条 纵坐标值
             }
-            if (RedBarTask.Count > 0) g.FillRectangles(WBS_Br, RedBarTask.ToArray());
-            if (YellowTask.Count>0) g.FillRectangles(WBS_Br2, YellowTask.ToArray());
-            if (BlueShallowTask.Count>0) g.FillRectangles(WBS_Br3, BlueShallowTask.ToArray());
-            if (关键路径Task.Count>0) g.FillRectangles(WBS_Br4, 关键路径Task.ToArray());
-            if (LowlightTask.Count > 0) g.FillRectangles(WBS_Br5, LowlightTask.ToArray());
+            if (BlueTask.Count > 0) g.FillRectangles(blueBrush, BlueTask.ToArray());
+            if (YellowTask.Count>0) g.FillRectangles(yellowBrush, YellowTask.ToArray());
+            if (GreenTask.Count>0) g.FillRectangles(greenBrush, GreenTask.ToArray());
+            if (关键路径Task.Count>0) g.FillRectangles(redBrush, 关键路径Task.ToArray());
+            if (LowlightTask.Count > 0) g.FillRectangles(blackBrush, LowlightTask.ToArray());
 
-            WBS_Br.Dispose();
-            WBS_Br2.Dispose();
-            WBS_Br3.Dispose();
-            WBS_Br4.Dispose();
-            WBS_Br5.Dispose();
+            blueBrush.Dispose();
+            yellowBrush.Dispose();
+            greenBrush.Dispose();
+            redBrush.Dispose();
+            blackBrush.Dispose();
             p.Dispose();
         }
 		/// <summary>
@@ -1072,10 +1072,10 @@ namespace talraLin
 				foreach(DataRow row in Drts){
 					if(string.Compare(row[_relPreTaskIDFieldName].ToString(),taskid, true)==0){
 						Rectangle rcNodeArea = GetBarLocaltion((DateTime)dr[_startDateFieldName],(DateTime)dr[_endDateFieldName]);//获得当前节点的区域
-						Rectangle TempRc2 = _tgv.GetRowDisplayRectangle(iFirstDisRow, true);//计算出树形控件当前节点的实际矩形显示区域
+						Rectangle rowRect = _tgv.GetRowDisplayRectangle(iFirstDisRow, true);//计算出树形控件当前节点的实际矩形显示区域
                         if (_tgv.Rows[iFirstDisRow].Displayed)
                         {
-                            rcNodeArea.Y =(TempRc2.Y + (_tgv.Rows[iFirstDisRow].Height - _ganttBarHeight - 2) / 2-3);
+                            rcNodeArea.Y =(rowRect.Y + (_tgv.Rows[iFirstDisRow].Height - _ganttBarHeight - 2) / 2-3);
                         }
                         else//当节点标记不在可见的树形控件上时
                         {
@@ -1195,27 +1195,27 @@ namespace talraLin
                 return;
             }
             
-            int TempVlu2 = _headerRowHigh *2;//第 i 行纵坐标
-            Brush WBS_Br5 = new SolidBrush(Color.FromArgb(255, Color.Blue));//蓝色画刷
+            int rowTop = _headerRowHigh *2;//第 i 行纵坐标
+            Brush blueBrush = new SolidBrush(Color.FromArgb(255, Color.Blue));//蓝色画刷
 
             //数据节点高亮显示结果集
-            List<Rectangle> RedBarTask = new List<Rectangle>();
+            List<Rectangle> BlueTask = new List<Rectangle>();
             foreach (DataRow dr in _dataSource.Rows)
             {
                 if (dr[_startDateFieldName] == DBNull.Value || dr[_endDateFieldName] == DBNull.Value)
                 {
-                    TempVlu2 = TempVlu2 + _rowHeight;
+                    rowTop = rowTop + _rowHeight;
                     continue;
                 }
                 Rectangle rcNodeArea = GetBarLocaltion((DateTime)dr[_startDateFieldName], (DateTime)dr[_endDateFieldName]);//获得当前节点的区域
-                rcNodeArea.Y = TempVlu2 + (_rowHeight - _ganttBarHeight) / 2;
+                rcNodeArea.Y = rowTop + (_rowHeight - _ganttBarHeight) / 2;
                 rcNodeArea.Height = _ganttBarHeight;
-                RedBarTask.Add(rcNodeArea);
+                BlueTask.Add(rcNodeArea);
 
-                TempVlu2 = TempVlu2 + _rowHeight;
+                rowTop = rowTop + _rowHeight;
             }
-            if (RedBarTask.Count > 0) g.FillRectangles(WBS_Br5, RedBarTask.ToArray());
-            WBS_Br5.Dispose();
+            if (BlueTask.Count > 0) g.FillRectangles(blueBrush, BlueTask.ToArray());
+            blueBrush.Dispose();
         }
 #endregion  进度条生成
 
