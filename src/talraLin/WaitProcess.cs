@@ -24,7 +24,7 @@ namespace talraLin
         /// Set to true while no show is pending. WaitShow only starts a thread when it is true, and
         /// only DoCloseJob sets it back, so repeated WaitShow calls start at most one window.
         /// </summary>
-        private bool sFlog = true;
+        private bool canShow = true;
         /// <summary>
         /// Set when WaitClose comes before the thread has created the window, so the window is
         /// closed as soon as it is shown. WaitShow clears it.
@@ -321,9 +321,9 @@ namespace talraLin
         {
             try
             {
-                if (sFlog == true)
+                if (canShow)
                 {
-                    sFlog = false;
+                    canShow = false;
                     closeFirst = false;
                     if (ctrl != null && ctrl.IsHandleCreated && !ctrl.IsDisposed)
                         hostOrigin = ctrl.PointToScreen(Point.Empty);
@@ -337,10 +337,9 @@ namespace talraLin
                         waitMess.Msg = msg;
                     }
 
-                    Thread td = null;
                     // A background thread does not keep the process alive, so the window goes away
                     // with the application even when WaitClose is never called.
-                    td = new Thread(new ThreadStart(ShowWaitMess));
+                    Thread td = new Thread(new ThreadStart(ShowWaitMess));
                     td.IsBackground = true;
                     td.Start();
                 }
@@ -381,7 +380,7 @@ namespace talraLin
                     // once shown.
                     if (waitMess.Created)
                     {
-                        sFlog = true;
+                        canShow = true;
                         // Closing ends the ShowDialog on the display thread, which lets
                         // ShowWaitMess go on and return.
                         waitMess.Close();//关闭窗口
