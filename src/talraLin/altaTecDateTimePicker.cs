@@ -246,14 +246,14 @@ namespace talraLin
         /// </summary>
         void ShowDropup()
         {
-            const byte VK_MENU = 164;
+            const byte VK_LMENU = 164;
             const byte VK_DOWN = 0x28;
             const uint KEYEVENTF_KEYUP = 0x0002;
 
-            keybd_event(VK_MENU, 0, 0, 0);
+            keybd_event(VK_LMENU, 0, 0, 0);
             keybd_event(VK_DOWN, 0, 0, 0);
             keybd_event(VK_DOWN, 0, KEYEVENTF_KEYUP, 0);
-            keybd_event(VK_MENU, 0, KEYEVENTF_KEYUP, 0);
+            keybd_event(VK_LMENU, 0, KEYEVENTF_KEYUP, 0);
         }
 
         protected override void OnEnter(EventArgs e)
