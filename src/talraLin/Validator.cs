@@ -1028,13 +1028,11 @@ namespace talraLin
     public class ValidataInfoListEditor : CollectionEditor
     {
 
-        // Methods
         public ValidataInfoListEditor(Type type)
             : base(type)
         {
         }
 
-        // Properties
         public override bool IsDropDownResizable
         {
             get
@@ -1043,7 +1041,6 @@ namespace talraLin
             }
         }
 
-        // Methods
         protected override bool CanSelectMultipleInstances()
         {
             return false;
