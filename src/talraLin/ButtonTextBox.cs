@@ -21,7 +21,6 @@ namespace talraLin
 		private System.ComponentModel.TypeConverter typeConverter	= null;//类型转换
 		private System.IFormatProvider formatInfo = null;
 		private string nullText	= "";
-		private string format = ""; // 格式
 		private string _Format = string.Empty;
 		#endregion
 	
@@ -372,18 +371,15 @@ namespace talraLin
 		/// </summary>
 		protected override void  OnMultilineChanged(EventArgs e)
 		{
-			bool newValue = true;
 			base.OnMultilineChanged(e);
-			bool oldValue = this.Multiline;
-			if(oldValue == false)
+			if(this.Multiline == false)
 			{
 				Button.Size = new Size(19,16);
 				
 			}
 			else
 			{
-				if(oldValue == newValue)
-					Button.Size = new Size(19,19);
+				Button.Size = new Size(19,19);
 			}
 		}
 
